@@ -6,7 +6,6 @@ using LorbeRel.Core.Interfaces.Messaging;
 using LorbeRel.Nat.Entities;
 using LorbeRel.Nat.Interfaces;
 using LorbeRel.Nat.Mapping;
-using LorbeRel.Service.MeshnetManagerService;
 using LorbeRel.Service.VpnService.Notifications;
 using System;
 using System.Collections.Generic;

@@ -102,7 +102,7 @@ namespace LorbeRel.Service.VpnService
         private VpnErrorProxy Map(VpnManagerError error) =>
             new VpnErrorProxy(_mapper.Map<VpnErrorTypeProxy>(error.ErrorType), error.ErrorMessage);
 
-        private VpnStateProxy Map(VpnState vpnState) =>
+        private VpnStateProxy Map(Liberation.Vpn.VPN.VpnState vpnState) =>
             _mapper.Map<VpnStateProxy>(vpnState);
 
         private VpnReconnectErrorTypeProxy Map(VpnReconnectErrorType vpnReconnectErrorType) =>

@@ -14,6 +14,7 @@ using IoPath = System.IO.Path;
 
 namespace LorbeRel.Service.Settings.Storage
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Persists ServiceSettings in one custom section of a mapped exe config file inside the
     /// service version folder.

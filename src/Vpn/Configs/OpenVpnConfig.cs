@@ -17,6 +17,7 @@ using LorbeRel.Core.Vpn;
 
 namespace LorbeRel.Service.Vpn.Configs
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Builds the OpenVPN configuration file for a connection and returns the path of the written
     /// file.

@@ -8,6 +8,7 @@ using LorbeRel.Service.Vpn.ConfigTemplate;
 
 namespace LorbeRel.Service.Vpn.Configs
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Produces the OpenVPN config text by running the XML description of the connection through an
     /// XSLT template.

@@ -10,6 +10,7 @@ using LorbeRel.Resources.Properties;
 
 namespace LorbeRel.Service.Vpn.Configs
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Describes a connection as an XML document that the XSLT templates take as input.
     /// </summary>

@@ -6,6 +6,7 @@ using LorbeRel.Resources.Properties;
 
 namespace LorbeRel.Service.Vpn.Configs
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Writes the generated config to one fixed machine-wide path and returns that path.
     /// </summary>

@@ -7,6 +7,7 @@ using LorbeRel.Resources.Properties;
 
 namespace LorbeRel.Service.Vpn.Configs
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Checks that the credentials for a connection are complete before they are used.
     /// </summary>

@@ -12,6 +12,7 @@ using IoPath = System.IO.Path;
 
 namespace LorbeRel.Service.Settings.Storage.Meshnet
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Keeps the private key, public key and user id in one text file, one encrypted value per
     /// line.

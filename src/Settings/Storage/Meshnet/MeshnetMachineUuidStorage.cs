@@ -10,6 +10,7 @@ using IoPath = System.IO.Path;
 
 namespace LorbeRel.Service.Settings.Storage.Meshnet
 {
+    using Exceptions = LorbeRel.Resources.Properties.Exceptions;
     /// <summary>
     /// Keeps the meshnet machine identifier encrypted in its own file under the program data
     /// folder.

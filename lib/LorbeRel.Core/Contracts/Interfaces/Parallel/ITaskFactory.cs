@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Contracts.Interfaces.Parallel
+{
+    public interface ITaskFactory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LorbeRel.Core.Contracts.Interfaces.Startup
+{
+    public interface IAfterStartup
+    {
+        Task OnAfterStartup();
+    }
+}

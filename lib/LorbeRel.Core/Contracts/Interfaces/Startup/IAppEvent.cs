@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Contracts.Interfaces.Startup
+{
+    public interface IAppEvent
+    {
+    }
+}

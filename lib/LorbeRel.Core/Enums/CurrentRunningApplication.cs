@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Enums
+{
+    public enum CurrentRunningApplication
+    {
+        None,
+        App,
+        Service
+    }
+}

@@ -1,0 +1,14 @@
+namespace LorbeRel.Core.Errors
+{
+    public enum KnownExceptions
+    {
+        TaskCanceledException,
+        OperationCanceledException,
+        TimeoutException,
+        HttpRequestException,
+        SocketException,
+        IOException,
+        UnauthorizedAccessException,
+        Win32Exception
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace LorbeRel.Core.Errors
+{
+    public class MeshnetException : Exception
+    {
+        public MeshnetException(MeshnetExceptionType type, string message, Exception innerException)
+            : base(message, innerException)
+        {
+            Type = type;
+            Data["MeshnetExceptionType"] = type.ToString();
+        }
+
+        public MeshnetExceptionType Type { get; }
+
+        public void Add(string key, object value)
+        {
+            Data[key] = value;
+        }
+    }
+}

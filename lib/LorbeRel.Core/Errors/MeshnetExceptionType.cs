@@ -1,0 +1,8 @@
+namespace LorbeRel.Core.Errors
+{
+    public enum MeshnetExceptionType
+    {
+        TrafficRouterTelioStartError,
+        NDivertMeshnetLayersEnableError
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace LorbeRel.Core.Errors
+{
+    public class UnableToStartThreatProtectionException : Exception
+    {
+        public UnableToStartThreatProtectionException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace LorbeRel.Core.Errors
+{
+    public class WinDivertException : Exception
+    {
+        public WinDivertException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Bus
+{
+    public interface IMessagingBus
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Certificates
+{
+    public interface ICertificateValidator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Interfaces.FileInteraction
+{
+    public interface IDirectoryPathProvider
+    {
+        string GetProgramDataPath();
+
+        string GetServiceVersionPath();
+    }
+}

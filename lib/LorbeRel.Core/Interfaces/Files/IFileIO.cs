@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Interfaces.Files
+{
+    public interface IFileIO
+    {
+        bool Exists(string path);
+    }
+}

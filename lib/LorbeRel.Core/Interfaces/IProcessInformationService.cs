@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LorbeRel.Core.Interfaces
+{
+    public interface IProcessInformationService
+    {
+        Task<long> GetRamUsageWithCurrentProcess();
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Instrumentation
+{
+    public interface IEnvironmentFacade
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace LorbeRel.Core.Interfaces.Meshnet
+{
+    public interface IMeshnetMachineUuidProvider
+    {
+        Task<string> GetMachineUuid();
+
+        void DeleteUuid();
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorbeRel.Core.Interfaces.Meshnet
+{
+    public interface IMeshnetUuidStorage
+    {
+        string GetMachineUuid();
+
+        void Save(string key);
+
+        void DeleteUuid();
+    }
+}

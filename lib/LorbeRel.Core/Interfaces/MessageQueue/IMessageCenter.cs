@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.MessageQueue
+{
+    public interface IMessageCenter
+    {
+    }
+}

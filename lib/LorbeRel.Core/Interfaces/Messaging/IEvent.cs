@@ -1,0 +1,8 @@
+using MediatR;
+
+namespace LorbeRel.Core.Interfaces.Messaging
+{
+    public interface IEvent : INotification
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Network
+{
+    public interface IInternetOptionsWrapper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Security.Cryptography.X509Certificates;
+
+namespace LorbeRel.Core.Interfaces.Repositories
+{
+    public interface ICertificatesRepository
+    {
+        void AddCertificate(X509Certificate2 certificate, bool trusted);
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Interfaces.Resiliency
+{
+    public interface IResiliencyHandler
+    {
+        bool VpnChangingConnection { set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Resiliency
+{
+    public interface IResiliencyHandlerExceptionValidator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Interfaces.Settings
+{
+    public interface IStaticAppSettings
+    {
+        string ChannelName();
+
+        string AppVersion();
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Shell
+{
+    public interface IProcessLauncher
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Core.Interfaces.Threading
+{
+    public interface IDispatcher
+    {
+    }
+}

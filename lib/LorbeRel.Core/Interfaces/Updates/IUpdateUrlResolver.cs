@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Interfaces.Updates
+{
+    public interface IUpdateUrlResolver
+    {
+        string Resolve();
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Meshnet
+{
+    public class MeshnetMapDns
+    {
+        public string[] Hosts { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Meshnet
+{
+    public class MeshnetMapJsonResponse
+    {
+        public string Data { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorbeRel.Core.Models.HelpDesk
+{
+    public enum AttachmentTypes
+    {
+        File,
+        Image
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorbeRel.Core.Models.Meshnet.Contracts
+{
+    public enum MeshnetReturnStatus
+    {
+        Enabled,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Models.Meshnet
+{
+    public enum MeshnetState
+    {
+        Disabled,
+        Disconnected,
+        Connected
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorbeRel.Core.Models.NetworkAdapter
+{
+    public enum NetworkAdapterType
+    {
+        Unknown,
+        Ethernet,
+        Wireless,
+        Cellular,
+        Virtual
+    }
+}

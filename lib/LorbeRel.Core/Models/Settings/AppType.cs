@@ -1,0 +1,8 @@
+namespace LorbeRel.Core.Models.Settings
+{
+    public enum AppType
+    {
+        Regular,
+        Service
+    }
+}

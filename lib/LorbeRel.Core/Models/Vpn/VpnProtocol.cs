@@ -1,0 +1,13 @@
+namespace LorbeRel.Core.Models.Vpn
+{
+    public enum VpnProtocol
+    {
+        Udp,
+        Tcp,
+        OpenVpnUdp,
+        OpenVpnTcp,
+        OpenVpnXorUDP,
+        OpenVpnXorTCP,
+        MelranexLynx
+    }
+}

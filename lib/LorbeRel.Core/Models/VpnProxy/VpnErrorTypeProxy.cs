@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Models.VpnProxy
+{
+    public enum VpnErrorTypeProxy
+    {
+        Generic,
+        ConfigNotFound,
+        InvalidPrivateKey
+    }
+}

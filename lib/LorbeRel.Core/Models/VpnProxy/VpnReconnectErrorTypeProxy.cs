@@ -1,0 +1,7 @@
+namespace LorbeRel.Core.Models.VpnProxy
+{
+    public enum VpnReconnectErrorTypeProxy
+    {
+        Generic
+    }
+}

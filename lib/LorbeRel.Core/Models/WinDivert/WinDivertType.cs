@@ -1,0 +1,9 @@
+namespace LorbeRel.Core.Models.WinDivert
+{
+    public enum WinDivertType
+    {
+        None,
+        Melranex,
+        Other
+    }
+}

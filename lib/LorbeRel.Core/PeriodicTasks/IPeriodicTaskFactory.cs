@@ -1,0 +1,9 @@
+using System;
+
+namespace LorbeRel.Core.PeriodicTasks
+{
+    public interface IPeriodicTaskFactory
+    {
+        IPeriodicTask Create(TimeSpan interval);
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorbeRel.Core.Vpn
+{
+    public enum VpnTechnology
+    {
+        OpenVpn,
+        MelranexLynx
+    }
+}

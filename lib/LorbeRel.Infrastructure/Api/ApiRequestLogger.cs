@@ -1,0 +1,6 @@
+namespace LorbeRel.Infrastructure.Api
+{
+    public class ApiRequestLogger
+    {
+    }
+}

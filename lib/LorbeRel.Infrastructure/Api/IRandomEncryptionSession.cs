@@ -1,0 +1,7 @@
+namespace LorbeRel.Infrastructure.Api
+{
+    public interface IRandomEncryptionSession
+    {
+        string GeneratedKey { get; }
+    }
+}

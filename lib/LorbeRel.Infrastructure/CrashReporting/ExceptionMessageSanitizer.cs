@@ -1,0 +1,8 @@
+using LorbeRel.Core.Interfaces.ErrorHandling;
+
+namespace LorbeRel.Infrastructure.CrashReporting
+{
+    public class ExceptionMessageSanitizer : IExceptionMessageSanitizer
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Infrastructure.Dns
+{
+    public class MelranexDnsHosts : IMelranexDnsHosts
+    {
+    }
+}

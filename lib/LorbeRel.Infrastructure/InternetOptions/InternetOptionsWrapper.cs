@@ -1,0 +1,8 @@
+using LorbeRel.Core.Interfaces.Network;
+
+namespace LorbeRel.Infrastructure.InternetOptions
+{
+    public class InternetOptionsWrapper : IInternetOptionsWrapper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using LorbeRel.Core.Contracts.Interfaces.Parallel;
+
+namespace LorbeRel.Infrastructure.Parallel
+{
+    public class SequentialTaskFactory : ITaskFactory
+    {
+    }
+}

@@ -1,0 +1,3 @@
+namespace LorbeRel.Infrastructure.SessionMonitoring
+{
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Infrastructure.WinDivert
+{
+    public class LorbeRelDirectoryDetector : ILorbeRelDirectoryDetector
+    {
+    }
+}

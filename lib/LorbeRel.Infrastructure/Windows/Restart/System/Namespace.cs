@@ -1,0 +1,3 @@
+namespace LorbeRel.Infrastructure.Windows.Restart.System
+{
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Infrastructure.Windows.Restart
+{
+    public class SystemRestartService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorbeRel.Infrastructure.gRPC
+{
+    public class GrpcCaller : IGrpcCaller
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorbeRel.WinDivert.Utils.Interfaces
+{
+    public interface IInstanceSafeWinDivertInteractor
+    {
+        void RemoveWinDivert();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace LorbeRel.Service.Events
+{
+    public interface IEventsGrpc
+    {
+        Task<string[]> GetEvents(string eventType);
+
+        Task<string[]> GetUnprocessedEvents();
+    }
+}

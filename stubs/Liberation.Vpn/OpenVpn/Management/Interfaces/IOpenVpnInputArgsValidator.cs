@@ -1,0 +1,7 @@
+// Stand-in for the OpenVPN management library's OpenVpnInputArgsValidator contract; registered only, the service calls none of it.
+namespace Liberation.Vpn.OpenVpn.Management.Interfaces
+{
+    public interface IOpenVpnInputArgsValidator
+    {
+    }
+}

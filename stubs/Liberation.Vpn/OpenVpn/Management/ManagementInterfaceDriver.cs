@@ -1,0 +1,9 @@
+// Stand-in for the OpenVPN management library's ManagementInterfaceDriver; registered only, the service calls none of it.
+using Liberation.Vpn.OpenVpn.Management.Interfaces;
+
+namespace Liberation.Vpn.OpenVpn.Management
+{
+    public class ManagementInterfaceDriver : IManagementInterfaceDriver
+    {
+    }
+}

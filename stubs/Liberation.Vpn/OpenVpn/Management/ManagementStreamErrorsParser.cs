@@ -1,0 +1,9 @@
+// Stand-in for the OpenVPN management library's ManagementStreamErrorsParser; registered only, the service calls none of it.
+using Liberation.Vpn.OpenVpn.Management.Interfaces;
+
+namespace Liberation.Vpn.OpenVpn.Management
+{
+    public class ManagementStreamErrorsParser : IManagementStreamErrorsParser
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the libtelio network-management error handler contract; registered only, the service calls none of it.
+namespace Liberation.Vpn.Telio.Handlers
+{
+    public interface IHandleNetworkManagementErrors
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the libtelio RouteManager contract; registered only, the service calls none of it.
+namespace Liberation.Vpn.Telio.Management.Interfaces
+{
+    public interface IRouteManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the libtelio RouteManager; registered only, the service calls none of it.
+using Liberation.Vpn.Telio.Management.Interfaces;
+
+namespace Liberation.Vpn.Telio.Management
+{
+    public class RouteManager : IRouteManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the libtelio MeshnetManager; registered only, the service calls none of it.
+using Liberation.Vpn.Telio.Meshnet.Interfaces;
+
+namespace Liberation.Vpn.Telio.Meshnet
+{
+    public class MeshnetManager : IMeshnetManager
+    {
+    }
+}
