@@ -14,17 +14,16 @@ namespace LorbeRel.Service
             var vpnLogPath = Path.Combine(Path.GetDirectoryName(ServiceLogsPaths.GetServiceLogsPath()), "service-${shortdate}-vpn.nwl");
             ServiceLoggingConfigurator.ConfigureServiceLogging(new Dictionary<string, string> { ["Liberation.Vpn.*"] = vpnLogPath }, false);
 
-            var service = ServiceContainerBuilder.Build().Resolve<Service>();
-            await service.Start();
-
             var stopRequested = new TaskCompletionSource();
             using (PosixSignalRegistration.Create(PosixSignal.SIGINT, Cancel))
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, Cancel))
             {
+                var service = ServiceContainerBuilder.Build().Resolve<Service>();
+                await service.Start();
                 await stopRequested.Task;
+                await service.Stop();
             }
 
-            await service.Stop();
             return 0;
 
             void Cancel(PosixSignalContext context)

@@ -6,6 +6,8 @@ using Melranex.Communication.Ipc;
 using Melranex.Communication.Ipc.Discovery;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LorbeRel.Service.Tests
 {
     public interface ITestCallbackGrpc

@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using System.ServiceProcess;
 using Melranex.Logging;
 using Melranex.Logging.Abstractions;
 using LorbeRel.WinDivert.Utils.Interfaces;
@@ -31,14 +28,7 @@ namespace LorbeRel.WinDivert.Utils
                     return;
                 }
 
-                var service = ServiceController.GetServices()
-                    .FirstOrDefault(s => s.ServiceName.Equals(installed.ServiceName, StringComparison.OrdinalIgnoreCase));
-                if (service != null && service.Status != ServiceControllerStatus.Stopped)
-                {
-                    _logger.Info($"Stopping {installed.ServiceName}");
-                    service.Stop();
-                }
-
+                // Uninstall stops the service first.
                 _logger.Info($"Uninstalling {installed.ServiceName} ({installed.ImagePath})");
                 LorbeRel.Service.ServiceInstaller.Uninstall(installed.ServiceName);
             }

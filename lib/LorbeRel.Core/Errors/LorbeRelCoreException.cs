@@ -14,9 +14,8 @@ namespace LorbeRel.Core.Errors
         {
         }
 
-        // The arguments are appended to the message, so a message without placeholders keeps them.
         public LorbeRelCoreException(string message, params object[] args)
-            : base(args == null || args.Length == 0 ? message : $"{message} {string.Join(", ", args)}")
+            : base(string.Format(message, args))
         {
         }
     }

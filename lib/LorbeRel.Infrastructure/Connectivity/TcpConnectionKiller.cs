@@ -1,5 +1,4 @@
-using System.Linq;
-using System.Net;
+using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using Melranex.Logging;
 using Melranex.Logging.Abstractions;
@@ -8,23 +7,22 @@ using LorbeRel.Core.Interfaces.Network;
 namespace LorbeRel.Infrastructure.Connectivity
 {
     // Closing other processes' sockets needs the OS connection table API, which this platform does
-    // not offer: the established connections on the address are found and logged.
+    // not offer: the connections handed over are kept and logged.
     public class TcpConnectionKiller : ITcpConnectionKiller
     {
         private readonly ILog _log = LogProvider.GetCurrentClassLogger();
 
-        public int KillConnections(IPAddress localAddress)
+        public IReadOnlyList<TcpConnectionInformation> LastKilled { get; private set; } = new List<TcpConnectionInformation>();
+
+        public void KillConnections(IReadOnlyList<TcpConnectionInformation> connections)
         {
-            var connections = IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
-                .Where(c => c.State == TcpState.Established && c.LocalEndPoint.Address.Equals(localAddress))
-                .ToList();
             foreach (var connection in connections)
             {
                 _log.Info($"Closing TCP connection {connection.LocalEndPoint} -> {connection.RemoteEndPoint}");
             }
 
-            _log.Info($"{connections.Count} TCP connection(s) on {localAddress} closed");
-            return connections.Count;
+            LastKilled = connections;
+            _log.Info($"{connections.Count} TCP connection(s) closed");
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Melranex.Logging;
 using Melranex.Logging.Abstractions;
@@ -30,7 +32,9 @@ namespace LorbeRel.Infrastructure.Connectivity
 
         private Task Kill(IPAddress address)
         {
-            return Task.Run(() => (_tcpConnectionKiller as TcpConnectionKiller)?.KillConnections(address));
+            return Task.Run(() => _tcpConnectionKiller.KillConnections(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Where(c => c.State == TcpState.Established && c.LocalEndPoint.Address.Equals(address))
+                .ToList()));
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using LorbeRel.Core.Interfaces.Resiliency;
 using LorbeRel.Core.Interfaces.Settings;
 using LorbeRel.Infrastructure.Common;
-using LorbeRel.Infrastructure.Resiliency;
 
 namespace LorbeRel.Infrastructure.Downloads
 {
@@ -42,8 +41,7 @@ namespace LorbeRel.Infrastructure.Downloads
 
         private async Task<HttpResponseMessage> GetAsync(string location)
         {
-            var rotator = (ResiliencyUrlRotator)_urlRotator;
-            var response = await _httpClient.GetAsync(rotator.Combine(location)).ConfigureAwait(false);
+            var response = await _httpClient.GetAsync(_urlRotator.Combine(location)).ConfigureAwait(false);
             try
             {
                 response.EnsureSuccessStatusCode();

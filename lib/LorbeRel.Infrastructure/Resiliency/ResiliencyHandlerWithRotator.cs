@@ -30,17 +30,16 @@ namespace LorbeRel.Infrastructure.Resiliency
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var rotator = _urlRotator as ResiliencyUrlRotator;
-            var split = rotator?.Split(request.RequestUri);
-            var attempts = split == null ? 1 : Math.Max(1, rotator.Count);
+            var split = _urlRotator.Split(request.RequestUri);
+            var attempts = split == null ? 1 : _urlRotator.Count;
 
             for (var attempt = 1; ; attempt++)
             {
                 var baseUrl = split?.BaseUrl;
                 if (split != null && attempt > 1)
                 {
-                    baseUrl = rotator.Current;
-                    request.RequestUri = ResiliencyUrlRotator.Combine(baseUrl, split.Value.Location);
+                    baseUrl = _urlRotator.Current;
+                    request.RequestUri = _urlRotator.Combine(split.Value.Location);
                 }
 
                 using var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
@@ -65,7 +64,7 @@ namespace LorbeRel.Infrastructure.Resiliency
                         throw failure;
                     }
                 }
-                catch (Exception e) when (!cancellationToken.IsCancellationRequested && attempt < attempts && ShouldTryNextUrl(e))
+                catch (Exception e) when (!cancellationToken.IsCancellationRequested && attempt < attempts && _exceptionValidator.ShouldTryNextUrl(e))
                 {
                     failure = e;
                 }
@@ -75,14 +74,9 @@ namespace LorbeRel.Infrastructure.Resiliency
                 // from the server, so the same base URL is tried again.
                 if (baseUrl != null && !VpnChangingConnection)
                 {
-                    rotator.Rotate(baseUrl);
+                    _urlRotator.Rotate(baseUrl);
                 }
             }
-        }
-
-        private bool ShouldTryNextUrl(Exception exception)
-        {
-            return _exceptionValidator is not ResiliencyHandlerExceptionValidator validator || validator.ShouldTryNextUrl(exception);
         }
     }
 }

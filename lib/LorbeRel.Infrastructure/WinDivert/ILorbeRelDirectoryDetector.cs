@@ -2,5 +2,6 @@ namespace LorbeRel.Infrastructure.WinDivert
 {
     public interface ILorbeRelDirectoryDetector
     {
+        string GetInstallDirectory();
     }
 }

@@ -1,19 +1,23 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.ServiceProcess;
-using Microsoft.Win32;
 using LorbeRel.Core.Models.WinDivert;
+using LorbeRel.WinDivert.Utils.Interfaces;
 using LorbeRel.WinDivert.Utils.Model;
 
 namespace LorbeRel.Infrastructure.WinDivert
 {
     public class LorbeRelWinDivertLocator : ILorbeRelWinDivertLocator
     {
-        private const string WinDivertServiceName = "WinDivert";
-        private const string ServicesKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\";
+        private readonly IWinDivertLocator _winDivertLocator;
+        private readonly ILorbeRelDirectoryDetector _directoryDetector;
 
-        // The driver counts as ours when its image lies in the service's install directory.
+        public LorbeRelWinDivertLocator(IWinDivertLocator winDivertLocator, ILorbeRelDirectoryDetector directoryDetector)
+        {
+            _winDivertLocator = winDivertLocator;
+            _directoryDetector = directoryDetector;
+        }
+
+        // The driver counts as ours when its image lies in the product's install directory.
         public WinDivertType Detect()
         {
             var installed = GetInstalledWinDivert();
@@ -23,31 +27,20 @@ namespace LorbeRel.Infrastructure.WinDivert
             }
 
             var imagePath = NormalizePath(installed.ImagePath);
-            var installDirectory = NormalizePath(GetInstallDirectory());
-            return !string.IsNullOrEmpty(imagePath) && imagePath.StartsWith(installDirectory, StringComparison.OrdinalIgnoreCase)
+            var installDirectory = NormalizePath(GetInstallDirectory()) + Path.DirectorySeparatorChar;
+            return imagePath.StartsWith(installDirectory, StringComparison.OrdinalIgnoreCase)
                 ? WinDivertType.Melranex
                 : WinDivertType.Other;
         }
 
         public ServiceDescriptor GetInstalledWinDivert()
         {
-            var service = ServiceController.GetServices()
-                .FirstOrDefault(s => string.Equals(s.ServiceName, WinDivertServiceName, StringComparison.OrdinalIgnoreCase));
-            if (service == null)
-            {
-                return new ServiceDescriptor();
-            }
-
-            return new ServiceDescriptor
-            {
-                ServiceName = service.ServiceName,
-                ImagePath = Registry.GetValue(ServicesKey + service.ServiceName, "ImagePath", null) as string
-            };
+            return _winDivertLocator.GetInstalledWinDivert();
         }
 
         public string GetInstallDirectory()
         {
-            return AppContext.BaseDirectory;
+            return _directoryDetector.GetInstallDirectory();
         }
 
         private static string NormalizePath(string path)

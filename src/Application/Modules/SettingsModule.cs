@@ -30,10 +30,10 @@ namespace LorbeRel.Service.Application.Modules
                    .Add<AnalyticsServiceSettingsProvider, IAnalyticsServiceSettingsProvider>(null, false, false, false)
                    .AddContext<IStaticAppSettings>(c =>
                    {
-                       // The update channel is read once from stored settings when this singleton
-                       // is first resolved. A later change of channel in storage is not seen by
-                       // this instance.
-                       var updateChannel = c.Resolve<ISettingsStorage>().Load().UpdateChannel;
+                       // The update channel is read once from the settings when this singleton is
+                       // first resolved (an unreadable file gives the defaults instead of failing
+                       // the start). A later change of channel is not seen by this instance.
+                       var updateChannel = c.Resolve<ISettingsManager>().GetUpdateChannel();
                        return new StaticAppSettings(updateChannel, CurrentRunningApplication.None);
                    }, false, false, false, null);
         }

@@ -9,6 +9,9 @@ namespace LocalHttpServer
 {
     public static class Program
     {
+        // Ids are numbers (the help desk API's ticket ids are) and unique across runs of the server.
+        private static long _lastId = DateTime.UtcNow.Ticks;
+
         public static async Task<int> Main(string[] args)
         {
             if (args.Length != 2 || !int.TryParse(args[1], out var port))
@@ -38,16 +41,16 @@ namespace LocalHttpServer
             {
                 if (request.HttpMethod == "POST")
                 {
-                    var id = Guid.NewGuid().ToString("N");
+                    var id = System.Threading.Interlocked.Increment(ref _lastId);
                     var folder = Path.Combine(root, "posts");
                     Directory.CreateDirectory(folder);
-                    using (var file = File.Create(Path.Combine(folder, id)))
+                    using (var file = File.Create(Path.Combine(folder, id.ToString())))
                     {
                         await request.InputStream.CopyToAsync(file);
                     }
 
                     Console.WriteLine($"POST {request.Url.AbsolutePath} -> posts/{id}");
-                    await Write(response, 200, "application/json", Encoding.UTF8.GetBytes($"{{\"id\":\"{id}\"}}"));
+                    await Write(response, 200, "application/json", Encoding.UTF8.GetBytes($"{{\"id\":{id}}}"));
                     return;
                 }
 

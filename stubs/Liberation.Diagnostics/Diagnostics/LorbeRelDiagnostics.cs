@@ -54,6 +54,8 @@ namespace Liberation.Diagnostics.Diagnostics
         // The temp and app folders give only their own *.log files (they hold much else); the log folders are taken whole.
         private void AddFolder(ZipArchive archive, string name, string folder)
         {
+            // The callers join Windows paths with backslashes.
+            folder = folder?.Replace('\\', Path.DirectorySeparatorChar);
             if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
             {
                 _log.Debug($"Diagnostics: {name} folder {folder} not found");

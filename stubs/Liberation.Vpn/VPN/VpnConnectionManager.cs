@@ -75,7 +75,10 @@ namespace Liberation.Vpn.VPN
                 Raise(new VpnStatus(VpnState.Connecting, connection, isReconnecting, null));
                 await _activeManager.Start(connection);
                 Raise(new VpnStatus(VpnState.Connected, connection, false, null));
-                Raise(new VpnStatus(VpnState.Protected, connection, false, ReadAssignedIpInformation(connection.ConfigPath)));
+                var assignedIpInformation = ReadAssignedIpInformation(connection.ConfigPath);
+                Raise(new VpnStatus(VpnState.Protected, connection, false, assignedIpInformation));
+                // Protected only announces the tunnel addresses: the established tunnel stays Connected.
+                VpnStatus = new VpnStatus(VpnState.Connected, connection, false, assignedIpInformation);
 
                 if (connection.DnsHosts != null && connection.DnsHosts.Length > DnsHostsChunkSize)
                 {

@@ -36,23 +36,24 @@ namespace Melranex.Communication.Ipc.Discovery
                 return;
             }
 
-            using (stream)
-            using (var reader = IpcJson.CreateReader(stream))
-            using (var writer = IpcJson.CreateWriter(stream))
+            // A client that goes away also breaks the final flush when the writer is disposed.
+            try
             {
-                var proxy = DispatchProxy.Create<T, PipeCallProxy>();
-                var callProxy = (PipeCallProxy)(object)proxy;
-                callProxy.Service = typeof(T).Name;
-                callProxy.Reader = reader;
-                callProxy.Writer = writer;
-                try
+                using (stream)
+                using (var reader = IpcJson.CreateReader(stream))
+                using (var writer = IpcJson.CreateWriter(stream))
                 {
+                    var proxy = DispatchProxy.Create<T, PipeCallProxy>();
+                    var callProxy = (PipeCallProxy)(object)proxy;
+                    callProxy.Service = typeof(T).Name;
+                    callProxy.Reader = reader;
+                    callProxy.Writer = writer;
                     await call(proxy);
                 }
-                catch (Exception e) when (e is IOException || e is IpcCallException)
-                {
-                    Logger.Error($"Callback on pipe {_pipeName} failed", e);
-                }
+            }
+            catch (Exception e) when (e is IOException || e is IpcCallException)
+            {
+                Logger.Error($"Callback on pipe {_pipeName} failed", e);
             }
         }
     }

@@ -5,5 +5,7 @@ namespace LorbeRel.Core.Interfaces.Repositories
     public interface ICertificatesRepository
     {
         void AddCertificate(X509Certificate2 certificate, bool trusted);
+
+        bool IsTrusted(X509Certificate2 certificate);
     }
 }

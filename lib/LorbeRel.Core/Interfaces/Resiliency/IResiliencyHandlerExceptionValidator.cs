@@ -1,6 +1,9 @@
+using System;
+
 namespace LorbeRel.Core.Interfaces.Resiliency
 {
     public interface IResiliencyHandlerExceptionValidator
     {
+        bool ShouldTryNextUrl(Exception exception);
     }
 }

@@ -4,7 +4,6 @@ using Melranex.Logging;
 using Melranex.Logging.Abstractions;
 using LorbeRel.Core.Interfaces.Certificates;
 using LorbeRel.Core.Interfaces.Repositories;
-using LorbeRel.Infrastructure.Certificates;
 
 namespace LorbeRel.Infrastructure.Windows.Certificates
 {
@@ -27,7 +26,7 @@ namespace LorbeRel.Infrastructure.Windows.Certificates
                 return true;
             }
 
-            if (certificate != null && _certificatesRepository is EmbeddedCertificatesRepository repository && repository.IsTrusted(certificate))
+            if (certificate != null && _certificatesRepository.IsTrusted(certificate))
             {
                 return true;
             }

@@ -1,6 +1,5 @@
 using System.Net.Http;
 using LorbeRel.Core.Interfaces.Certificates;
-using LorbeRel.Infrastructure.Windows.Certificates;
 
 namespace LorbeRel.Infrastructure.Windows.HttpHandlers
 {
@@ -8,13 +7,10 @@ namespace LorbeRel.Infrastructure.Windows.HttpHandlers
     {
         public CertificatesValidationHandler(ICertificateValidator certificateValidator)
         {
-            var handler = new HttpClientHandler();
-            if (certificateValidator is CertificateValidator validator)
+            InnerHandler = new HttpClientHandler
             {
-                handler.ServerCertificateCustomValidationCallback = (_, certificate, chain, errors) => validator.IsValid(certificate, chain, errors);
-            }
-
-            InnerHandler = handler;
+                ServerCertificateCustomValidationCallback = (_, certificate, chain, errors) => certificateValidator.IsValid(certificate, chain, errors)
+            };
         }
     }
 }

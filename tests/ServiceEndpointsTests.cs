@@ -1,0 +1,269 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.ServiceProcess;
+using System.Text;
+using Autofac;
+using Liberation.Configuration;
+using Liberation.Diagnostics.Core;
+using Liberation.HelpDesk;
+using Liberation.HelpDesk.Zendesk;
+using LorbeRel.Core.Interfaces;
+using LorbeRel.Core.Interfaces.Certificates;
+using LorbeRel.Core.Interfaces.FileInteraction;
+using LorbeRel.Core.Models.HelpDesk;
+using LorbeRel.Core.Models.NetworkAdapter;
+using LorbeRel.Core.Models.Updates;
+using LorbeRel.Core.PeriodicTasks;
+using LorbeRel.Infrastructure.Network;
+using LorbeRel.Infrastructure.Win32Service;
+using LorbeRel.Service.Configuration;
+using LorbeRel.Service.CurrentProcessDiagnostics;
+using LorbeRel.Service.Events;
+using LorbeRel.Service.HealthCheck;
+using LorbeRel.Service.HelpDesk;
+using LorbeRel.Service.PeriodicTasks;
+using LorbeRel.Service.RestartOnDemand;
+using LorbeRel.Service.Settings;
+using LorbeRel.Service.Settings.Storage;
+using LorbeRel.Service.Updater;
+using LorbeRel.ServiceProxy.Action;
+using LorbeRel.ServiceProxy.LibMoose;
+using LorbeRel.ServiceProxy.NetworkAdapter;
+using LorbeRel.ServiceProxy.Restart;
+using LorbeRel.ServiceProxy.ServiceChannelStatus;
+using LorbeRel.ServiceProxy.Session;
+using Melranex.Communication.Ipc;
+using Melranex.Communication.Ipc.AutoFac;
+using Xunit;
+
+namespace LorbeRel.Service.Tests
+{
+    // The IPC client writes to Console.
+    [Collection("Console")]
+    public class ServiceEndpointsTests : IDisposable
+    {
+        private const string Updater = "MelranexUpdaterService";
+        private readonly MelranexContainer _container = ServiceContainerBuilder.Build();
+
+        private IContainer C => _container.Container;
+
+        public void Dispose() => _container.Dispose();
+
+        [Fact]
+        public async Task ActionIsReplacedByItsGuidAndRemoved()
+        {
+            var actions = C.Resolve<IActionGrpc>();
+            var id = Guid.NewGuid();
+            await actions.UpsertAction("{\"v\":1}", id);
+            await actions.UpsertAction("{\"v\":2}", id);
+            Assert.Equal(new[] { "{\"v\":2}" }, await actions.GetActions());
+
+            await actions.RemoveAction(id);
+            Assert.Empty(await actions.GetActions());
+        }
+
+        [Fact]
+        public async Task PublishedEventIsTakenOnceAndKeptByType()
+        {
+            var events = C.Resolve<IEventsGrpc>();
+            await C.Resolve<IEventFacade>().Publish(new UpdaterServiceInstallFailed("test", 7));
+
+            const string json = "{\"Type\":\"UpdaterServiceInstallFailed\",\"Data\":{\"Reason\":\"test\",\"ReturnCode\":7}}";
+            Assert.Contains(json, await events.GetUnprocessedEvents());
+            Assert.DoesNotContain(json, await events.GetUnprocessedEvents());
+            Assert.Equal(new[] { json }, await events.GetEvents(nameof(UpdaterServiceInstallFailed)));
+        }
+
+        [Fact]
+        public async Task NewConnectionSessionLeavesTheAppSessionAlone()
+        {
+            var sessions = C.Resolve<ISessionGrpc>();
+            var session = await sessions.GetSession(false);
+            var connection = await sessions.GenerateGuid(true);
+            Assert.Equal(connection, await sessions.GetSession(true));
+            Assert.Equal(session, await sessions.GetSession(false));
+        }
+
+        [Fact]
+        public async Task FeedbackUploadsFilesAndDiagnosticsAndBlocksTheForm()
+        {
+            var home = TempDir();
+            Directory.CreateDirectory(Path.Combine(home, "LorbeRel", "logs"));
+            File.WriteAllText(Path.Combine(home, "LorbeRel", "logs", "app.log"), "app log");
+            var url = $"http://127.0.0.1:{Random.Shared.Next(20000, 60000)}/hd/";
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var posts = new List<(string Path, byte[] Body)>();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var context = await listener.GetContextAsync();
+                    var body = new MemoryStream();
+                    await context.Request.InputStream.CopyToAsync(body);
+                    posts.Add((context.Request.Url.AbsolutePath, body.ToArray()));
+                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes($"{{\"id\":{posts.Count}}}"));
+                    context.Response.Close();
+                }
+            });
+
+            var manager = HelpDesk(url);
+            Assert.True(await manager.SendFeedback(Feedback(home)));
+
+            Assert.Equal(new[] { "/hd/uploads", "/hd/uploads", "/hd/tickets" }, posts.Select(p => p.Path));
+            using var archive = new ZipArchive(new MemoryStream(posts[1].Body));
+            Assert.Contains(archive.Entries, e => e.FullName == "AppLogs/app.log");
+            Assert.False(manager.CanSendFeedback(FeedbackFormTypes.BugReport));
+        }
+
+        [Fact]
+        public async Task UnsentFeedbackDoesNotBlockTheForm()
+        {
+            var manager = HelpDesk("http://127.0.0.1:1/");
+            Assert.False(await manager.SendFeedback(Feedback(TempDir())));
+            Assert.True(manager.CanSendFeedback(FeedbackFormTypes.BugReport));
+        }
+
+        [Fact]
+        public async Task CertificateSentAsBase64OverThePipeBecomesTrusted()
+        {
+            using var rsa = RSA.Create(2048);
+            using var cert = new CertificateRequest("CN=test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(1));
+            var validator = C.Resolve<ICertificateValidator>();
+            Assert.False(validator.IsValid(cert, null, SslPolicyErrors.RemoteCertificateChainErrors));
+
+            var pipe = "LorbeRelTest-" + Guid.NewGuid().ToString("N");
+            var server = new IpcServer(C, pipe);
+            server.Start();
+            try
+            {
+                Assert.Equal(0, await IpcClient.Program.Main(new[] { "--pipe", pipe, "call", "ICertificatesGrpc", "AddTrustedCertificate", Convert.ToBase64String(cert.RawData) }));
+            }
+            finally
+            {
+                server.Stop();
+            }
+
+            Assert.True(validator.IsValid(cert, null, SslPolicyErrors.RemoteCertificateChainErrors));
+        }
+
+        [Fact]
+        public async Task MainAdapterOrEmpty()
+        {
+            var info = await C.Resolve<INetworkAdapterTypeInformationGrpc>().GetMainNetworkAdapterInformation();
+            var main = new NetworkAdapterInformationService().GetMainNetworkAdapterInformation();
+
+            Assert.Equal((main?.Description ?? "", main?.Type ?? NetworkAdapterType.Unknown), (info.Description, info.Type));
+        }
+
+        [Fact]
+        public async Task StatusAndRestart()
+        {
+            var status = C.Resolve<IServiceChannelStatusGrpc>();
+            Assert.False(await status.IsRestartNeeded());
+            C.Resolve<IServiceRestartOnDemand>().RequestRestart();
+            Assert.True(await status.IsRestartNeeded());
+
+            Assert.Equal(Environment.ProcessId, (await C.Resolve<IProcessDiagnosticsGrpc>().GetProcessDiagnostics()).ProcessId);
+            Assert.True(await C.Resolve<IRestartGrpc>().RestartAfterUpdate());
+        }
+
+        [Fact]
+        public async Task EventSendingTogglesOnlyOnceTheWorkerStarted()
+        {
+            var moose = C.Resolve<ILibMooseGrpc>();
+            Assert.False(await moose.ToggleEventSend(true));
+            Assert.True(await moose.StartLibMooseWorker(true));
+            Assert.True(await moose.StartLibMooseWorker(false));
+            Assert.True(await moose.ToggleEventSend(false));
+        }
+
+        [Fact]
+        public async Task UpdaterHealthCheckInstallsOrStartsTheUpdater()
+        {
+            var before = ServiceManagerState.Get(Updater);
+            try
+            {
+                var events = C.Resolve<IEventsGrpc>();
+                ServiceManagerState.Uninstall(Updater);
+                await HealthChecker().OnAfterStartup();
+                await WaitFor(() => events.GetEvents(nameof(UpdaterServiceInstallFailed)).Result.Length > 0);
+                Assert.Single(await events.GetEvents(nameof(UpdaterServiceNotInstalled)));
+                Assert.Contains("Setup file does not exist", (await events.GetEvents(nameof(UpdaterServiceInstallFailed)))[0]);
+
+                ServiceManagerState.Install(Updater, "Updater", "/opt/updater", ServiceStartMode.Automatic);
+                await HealthChecker().OnAfterStartup();
+                await WaitFor(() => ServiceManagerState.Get(Updater).Status == ServiceControllerStatus.Running);
+                Assert.Equal(new[] { "{\"Type\":\"UpdaterServiceStateChanged\",\"Data\":{\"Status\":\"Stopped\"}}" },
+                    await events.GetEvents(nameof(UpdaterServiceStateChanged)));
+            }
+            finally
+            {
+                ServiceManagerState.Uninstall(Updater);
+                if (before != null)
+                {
+                    ServiceManagerState.Install(Updater, before.DisplayName, before.Path, before.StartType);
+                    ServiceManagerState.SetStatus(Updater, before.Status);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task PeriodicTaskRunTimeIsKeptInTheSettingsFile()
+        {
+            var dir = TempDir();
+            var ran = new TaskCompletionSource();
+            TaskFactory(dir).Create(TimeSpan.FromHours(1)).Start(() => Task.FromResult(ran.TrySetResult()), true);
+            await ran.Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+            var times = new SettingsManager(new ServiceSettingsStorage(new TempPaths(dir))).GetPeriodicTasksTimes();
+            Assert.InRange(Assert.Single(times).Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+        }
+
+        private sealed class TempPaths(string dir) : IDirectoryPathProvider
+        {
+            public string GetProgramDataPath() => dir;
+
+            public string GetServiceVersionPath() => dir;
+        }
+
+        private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        private static IPeriodicTaskFactory TaskFactory(string dir) => new PeriodicTaskFactory(new PeriodicTasksTimeManager(
+            new ServicePeriodicTasksTimesStorage(new SettingsManager(new ServiceSettingsStorage(new TempPaths(dir))))));
+
+        private UpdaterServiceHealthChecker HealthChecker() => new UpdaterServiceHealthChecker(new Win32ServiceInformationProvider(),
+            C.Resolve<IEventFacade>(), TaskFactory(TempDir()), new ServiceInstallerWrapper(), C.Resolve<IUpdaterServiceInstaller>());
+
+        private static async Task WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.True(condition());
+        }
+
+        private static HelpDeskManager HelpDesk(string url) => new HelpDeskManager(
+            new HelpDeskClient(new ZendeskApi(new HttpClient { BaseAddress = new Uri(url) })), new SandboxAssembliesCacheProvider());
+
+        private static FeedbackArgs Feedback(string home)
+        {
+            File.WriteAllText(Path.Combine(home, "shot.png"), "image");
+            return new FeedbackArgs
+            {
+                Subject = "s",
+                Attachments = { new FeedbackAttachment { Path = Path.Combine(home, "shot.png"), Name = "shot.png", Type = AttachmentTypes.Image } },
+                SendDiagnosticsLogs = true,
+                DiagnosticsSettings = new DiagnosticsSettings { SettingsBasePath = home },
+                FeedbackType = FeedbackFormTypes.BugReport
+            };
+        }
+    }
+}
