@@ -85,7 +85,7 @@ namespace LorbeRel.Service.Tests
             using var working = new LocalServer();
             erroring.Files["/configs/a.txt"] = (500, "");
             working.Files["/configs/a.txt"] = (200, "body");
-            var dead = $"http://127.0.0.1:{FreePort()}/";
+            var dead = $"http://127.0.0.1:{LocalServer.FreePort()}/";
             var downloader = Downloader(out _, dead, erroring.Url, working.Url);
 
             Assert.Equal("body", await downloader.GetFileContentAsync("configs/a.txt"));
@@ -160,59 +160,6 @@ namespace LorbeRel.Service.Tests
             return new FileDownloader(rotator, null,
                 new CertificatesValidationHandler(new CertificateValidator(new EmbeddedCertificatesRepository())),
                 () => resiliencyHandler, () => new DnsResolvingHandler(), () => new LoggingHandler());
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private sealed class LocalServer : IDisposable
-        {
-            private readonly HttpListener _listener = new();
-
-            public LocalServer()
-            {
-                Url = $"http://127.0.0.1:{FreePort()}/";
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                _ = Serve();
-            }
-
-            public string Url { get; }
-
-            public ConcurrentDictionary<string, (int Status, string Body)> Files { get; } = new();
-
-            public ConcurrentQueue<string> Requests { get; } = new();
-
-            public void Dispose() => _listener.Close();
-
-            private async Task Serve()
-            {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = await _listener.GetContextAsync();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-
-                    var path = context.Request.Url.AbsolutePath;
-                    Requests.Enqueue(path);
-                    var (status, body) = Files.TryGetValue(path, out var file) ? file : (404, "");
-                    context.Response.StatusCode = status;
-                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(body));
-                    context.Response.Close();
-                }
-            }
         }
     }
 }

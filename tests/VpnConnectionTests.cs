@@ -178,17 +178,18 @@ namespace LorbeRel.Service.Tests
         public async Task FailedDownloadFallsBackToTheLastGoodFileCopy()
         {
             var saved = File.Exists(TcpTemplateCopy) ? await File.ReadAllTextAsync(TcpTemplateCopy) : null;
-            using var server = new TemplateServer("/configs/templates/ovpn/tcp.xslt");
+            using var server = new LocalServer();
+            const string path = "/configs/templates/ovpn/tcp.xslt";
             try
             {
                 var good = (await File.ReadAllTextAsync(BundledTcpTemplate())).Replace("client&#10;", "# served&#10;client&#10;");
-                server.Body = good;
+                server.Files[path] = (200, good);
                 var online = new FileBackedOpenVpnConfigTemplate(VpnProtocol.OpenVpnTcp,
                     new RemoteOpenVpnConfigTemplate(Downloader(server.Url), VpnProtocol.OpenVpnTcp));
                 Assert.Equal(good, await online.Read());
 
                 // A download that is no template keeps the last good copy.
-                server.Body = "<html>maintenance</html>";
+                server.Files[path] = (200, "<html>maintenance</html>");
                 Assert.Equal(good, await online.Read());
                 Assert.Equal(good, await File.ReadAllTextAsync(TcpTemplateCopy));
 
@@ -258,16 +259,7 @@ namespace LorbeRel.Service.Tests
         private static FileDownloader Downloader(string baseUrl) =>
             new(new ResiliencyUrlRotator(baseUrl, null), null, new LoggingHandler { InnerHandler = new HttpClientHandler() });
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static string ClosedUrl() => $"http://127.0.0.1:{FreePort()}/";
+        private static string ClosedUrl() => $"http://127.0.0.1:{LocalServer.FreePort()}/";
 
         private static void Restore(string saved)
         {
@@ -281,49 +273,6 @@ namespace LorbeRel.Service.Tests
             else
             {
                 File.WriteAllText(TcpTemplateCopy, saved);
-            }
-        }
-
-        // The download host: answers its one path with Body, anything else with 404.
-        private sealed class TemplateServer : IDisposable
-        {
-            private readonly HttpListener _listener = new();
-            private readonly string _path;
-
-            public TemplateServer(string path)
-            {
-                _path = path;
-                Url = $"http://127.0.0.1:{FreePort()}/";
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                _ = Serve();
-            }
-
-            public string Url { get; }
-
-            public string Body { get; set; }
-
-            public void Dispose() => _listener.Close();
-
-            private async Task Serve()
-            {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = await _listener.GetContextAsync();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-
-                    context.Response.StatusCode = context.Request.Url.AbsolutePath == _path ? 200 : 404;
-                    var body = System.Text.Encoding.UTF8.GetBytes(context.Response.StatusCode == 200 ? Body : "");
-                    await context.Response.OutputStream.WriteAsync(body);
-                    context.Response.Close();
-                }
             }
         }
     }
