@@ -15,19 +15,18 @@ namespace Microsoft.Win32
         private static readonly ILog Logger = LogProvider.GetLogger("RegistryStandIn");
 
         // LORBEREL_STUB_DIR (if set) is the folder of every stand-in state file.
-        public static string FilePath
+        public static string StateFolder
         {
             get
             {
                 var folder = Environment.GetEnvironmentVariable("LORBEREL_STUB_DIR");
-                if (string.IsNullOrEmpty(folder))
-                {
-                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorbeRel", "stubs");
-                }
-
-                return Path.Combine(folder, "registry.json");
+                return string.IsNullOrEmpty(folder)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorbeRel", "stubs")
+                    : folder;
             }
         }
+
+        public static string FilePath => Path.Combine(StateFolder, "registry.json");
 
         // As the real one: null when the key is absent, defaultValue when only the value is.
         public static object GetValue(string keyName, string valueName, object defaultValue)

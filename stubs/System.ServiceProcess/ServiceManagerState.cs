@@ -29,20 +29,7 @@ namespace System.ServiceProcess
         private static readonly object Sync = new object();
         private static readonly ILog Logger = LogProvider.GetLogger("ServiceManagerStandIn");
 
-        // LORBEREL_STUB_DIR (if set) is the folder of every stand-in state file.
-        public static string FilePath
-        {
-            get
-            {
-                var folder = Environment.GetEnvironmentVariable("LORBEREL_STUB_DIR");
-                if (string.IsNullOrEmpty(folder))
-                {
-                    folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorbeRel", "stubs");
-                }
-
-                return System.IO.Path.Combine(folder, "services.json");
-            }
-        }
+        public static string FilePath => System.IO.Path.Combine(Microsoft.Win32.Registry.StateFolder, "services.json");
 
         public static IReadOnlyList<ServiceRecord> GetAll()
         {
