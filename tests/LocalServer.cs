@@ -5,7 +5,8 @@ using System.Text;
 
 namespace LorbeRel.Service.Tests
 {
-    // The download host of the tests: answers each path in Files, anything else with 404.
+    // The download host and help desk API of the tests: answers each path in Files, anything else with 404;
+    // keeps every POST body and answers it with a new id.
     internal sealed class LocalServer : IDisposable
     {
         public static int FreePort()
@@ -33,6 +34,8 @@ namespace LorbeRel.Service.Tests
 
         public ConcurrentQueue<string> Requests { get; } = new();
 
+        public ConcurrentQueue<(string Path, byte[] Body)> Posts { get; } = new();
+
         public void Dispose() => _listener.Close();
 
         private async Task Serve()
@@ -52,6 +55,14 @@ namespace LorbeRel.Service.Tests
                 var path = context.Request.Url.AbsolutePath;
                 Requests.Enqueue(path);
                 var (status, body) = Files.TryGetValue(path, out var file) ? file : (404, "");
+                if (context.Request.HttpMethod == "POST")
+                {
+                    var posted = new MemoryStream();
+                    await context.Request.InputStream.CopyToAsync(posted);
+                    Posts.Enqueue((path, posted.ToArray()));
+                    (status, body) = (200, $"{{\"id\":{Posts.Count}}}");
+                }
+
                 context.Response.StatusCode = status;
                 await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(body));
                 context.Response.Close();

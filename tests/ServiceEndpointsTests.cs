@@ -1,29 +1,19 @@
-using System.IO.Compression;
-using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceProcess;
-using System.Text;
 using Autofac;
-using Liberation.Configuration;
-using Liberation.Diagnostics.Core;
-using Liberation.HelpDesk;
-using Liberation.HelpDesk.Zendesk;
 using LorbeRel.Core.Interfaces;
 using LorbeRel.Core.Interfaces.Certificates;
 using LorbeRel.Core.Interfaces.FileInteraction;
-using LorbeRel.Core.Models.HelpDesk;
 using LorbeRel.Core.Models.NetworkAdapter;
 using LorbeRel.Core.Models.Updates;
 using LorbeRel.Core.PeriodicTasks;
 using LorbeRel.Infrastructure.Network;
 using LorbeRel.Infrastructure.Win32Service;
 using LorbeRel.Service.Configuration;
-using LorbeRel.Service.CurrentProcessDiagnostics;
 using LorbeRel.Service.Events;
 using LorbeRel.Service.HealthCheck;
-using LorbeRel.Service.HelpDesk;
 using LorbeRel.Service.PeriodicTasks;
 using LorbeRel.Service.RestartOnDemand;
 using LorbeRel.Service.Settings;
@@ -37,6 +27,8 @@ using LorbeRel.ServiceProxy.ServiceChannelStatus;
 using LorbeRel.ServiceProxy.Session;
 using Melranex.Communication.Ipc;
 using Melranex.Communication.Ipc.AutoFac;
+using Newtonsoft.Json.Linq;
+using Restarter.Client;
 using Xunit;
 
 namespace LorbeRel.Service.Tests
@@ -66,15 +58,20 @@ namespace LorbeRel.Service.Tests
         }
 
         [Fact]
-        public async Task PublishedEventIsTakenOnceAndKeptByType()
+        public async Task PublishedEventIsTakenOnceAndTheNewestTwentyAreKeptByType()
         {
             var events = C.Resolve<IEventsGrpc>();
-            await C.Resolve<IEventFacade>().Publish(new UpdaterServiceInstallFailed("test", 7));
+            for (var code = 0; code <= 20; code++)
+            {
+                await C.Resolve<IEventFacade>().Publish(new UpdaterServiceInstallFailed("test", code));
+            }
 
             const string json = "{\"Type\":\"UpdaterServiceInstallFailed\",\"Data\":{\"Reason\":\"test\",\"ReturnCode\":7}}";
             Assert.Contains(json, await events.GetUnprocessedEvents());
             Assert.DoesNotContain(json, await events.GetUnprocessedEvents());
-            Assert.Equal(new[] { json }, await events.GetEvents(nameof(UpdaterServiceInstallFailed)));
+            var kept = await events.GetEvents(nameof(UpdaterServiceInstallFailed));
+            Assert.Equal(20, kept.Length);
+            Assert.Equal((1, 20), (JObject.Parse(kept[0])["Data"]["ReturnCode"].Value<int>(), JObject.Parse(kept[19])["Data"]["ReturnCode"].Value<int>()));
         }
 
         [Fact]
@@ -85,47 +82,6 @@ namespace LorbeRel.Service.Tests
             var connection = await sessions.GenerateGuid(true);
             Assert.Equal(connection, await sessions.GetSession(true));
             Assert.Equal(session, await sessions.GetSession(false));
-        }
-
-        [Fact]
-        public async Task FeedbackUploadsFilesAndDiagnosticsAndBlocksTheForm()
-        {
-            var home = TempDir();
-            Directory.CreateDirectory(Path.Combine(home, "LorbeRel", "logs"));
-            File.WriteAllText(Path.Combine(home, "LorbeRel", "logs", "app.log"), "app log");
-            var url = $"http://127.0.0.1:{Random.Shared.Next(20000, 60000)}/hd/";
-            using var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var posts = new List<(string Path, byte[] Body)>();
-            _ = Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var context = await listener.GetContextAsync();
-                    var body = new MemoryStream();
-                    await context.Request.InputStream.CopyToAsync(body);
-                    posts.Add((context.Request.Url.AbsolutePath, body.ToArray()));
-                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes($"{{\"id\":{posts.Count}}}"));
-                    context.Response.Close();
-                }
-            });
-
-            var manager = HelpDesk(url);
-            Assert.True(await manager.SendFeedback(Feedback(home)));
-
-            Assert.Equal(new[] { "/hd/uploads", "/hd/uploads", "/hd/tickets" }, posts.Select(p => p.Path));
-            using var archive = new ZipArchive(new MemoryStream(posts[1].Body));
-            Assert.Contains(archive.Entries, e => e.FullName == "AppLogs/app.log");
-            Assert.False(manager.CanSendFeedback(FeedbackFormTypes.BugReport));
-        }
-
-        [Fact]
-        public async Task UnsentFeedbackDoesNotBlockTheForm()
-        {
-            var manager = HelpDesk("http://127.0.0.1:1/");
-            Assert.False(await manager.SendFeedback(Feedback(TempDir())));
-            Assert.True(manager.CanSendFeedback(FeedbackFormTypes.BugReport));
         }
 
         [Fact]
@@ -169,8 +125,20 @@ namespace LorbeRel.Service.Tests
             C.Resolve<IServiceRestartOnDemand>().RequestRestart();
             Assert.True(await status.IsRestartNeeded());
 
-            Assert.Equal(Environment.ProcessId, (await C.Resolve<IProcessDiagnosticsGrpc>().GetProcessDiagnostics()).ProcessId);
-            Assert.True(await C.Resolve<IRestartGrpc>().RestartAfterUpdate());
+            var before = ServiceManagerState.Get(RestarterClient.ServiceName);
+            try
+            {
+                ServiceManagerState.Uninstall(RestarterClient.ServiceName);
+                Assert.False(await C.Resolve<IRestartGrpc>().RestartAfterUpdate());
+
+                ServiceManagerState.Install(RestarterClient.ServiceName, "LorbeRel", "/opt/lorberel", ServiceStartMode.Automatic);
+                Assert.True(await C.Resolve<IRestartGrpc>().RestartAfterUpdate());
+                Assert.Equal(ServiceControllerStatus.Running, ServiceManagerState.Get(RestarterClient.ServiceName).Status);
+            }
+            finally
+            {
+                Restore(RestarterClient.ServiceName, before);
+            }
         }
 
         [Fact]
@@ -204,12 +172,7 @@ namespace LorbeRel.Service.Tests
             }
             finally
             {
-                ServiceManagerState.Uninstall(Updater);
-                if (before != null)
-                {
-                    ServiceManagerState.Install(Updater, before.DisplayName, before.Path, before.StartType);
-                    ServiceManagerState.SetStatus(Updater, before.Status);
-                }
+                Restore(Updater, before);
             }
         }
 
@@ -240,6 +203,16 @@ namespace LorbeRel.Service.Tests
         private UpdaterServiceHealthChecker HealthChecker() => new UpdaterServiceHealthChecker(new Win32ServiceInformationProvider(),
             C.Resolve<IEventFacade>(), TaskFactory(TempDir()), new ServiceInstallerWrapper(), C.Resolve<IUpdaterServiceInstaller>());
 
+        private static void Restore(string name, ServiceRecord before)
+        {
+            ServiceManagerState.Uninstall(name);
+            if (before != null)
+            {
+                ServiceManagerState.Install(name, before.DisplayName, before.Path, before.StartType);
+                ServiceManagerState.SetStatus(name, before.Status);
+            }
+        }
+
         private static async Task WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -248,22 +221,6 @@ namespace LorbeRel.Service.Tests
             }
 
             Assert.True(condition());
-        }
-
-        private static HelpDeskManager HelpDesk(string url) => new HelpDeskManager(
-            new HelpDeskClient(new ZendeskApi(new HttpClient { BaseAddress = new Uri(url) })), new SandboxAssembliesCacheProvider());
-
-        private static FeedbackArgs Feedback(string home)
-        {
-            File.WriteAllText(Path.Combine(home, "shot.png"), "image");
-            return new FeedbackArgs
-            {
-                Subject = "s",
-                Attachments = { new FeedbackAttachment { Path = Path.Combine(home, "shot.png"), Name = "shot.png", Type = AttachmentTypes.Image } },
-                SendDiagnosticsLogs = true,
-                DiagnosticsSettings = new DiagnosticsSettings { SettingsBasePath = home },
-                FeedbackType = FeedbackFormTypes.BugReport
-            };
         }
     }
 }

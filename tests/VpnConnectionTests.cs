@@ -53,16 +53,11 @@ namespace LorbeRel.Service.Tests
 
         private readonly MelranexContainer _service = ServiceContainerBuilder.Build();
         private readonly VpnCallbackRecorder _app = new();
-        private readonly IContainer _appContainer;
-        private readonly IpcServer _callbackPipe;
+        private readonly AppCallbackPipe<IVpnServiceCallbackGrpc> _callbackPipe;
 
         public VpnConnectionTests()
         {
-            var builder = new ContainerBuilder();
-            builder.RegisterInstance(_app).As<IVpnServiceCallbackGrpc>();
-            _appContainer = builder.Build();
-            _callbackPipe = new IpcServer(_appContainer, "DraviRel\\LorbeRel\\" + nameof(IVpnServiceCallbackGrpc));
-            _callbackPipe.Start();
+            _callbackPipe = new AppCallbackPipe<IVpnServiceCallbackGrpc>(_app);
         }
 
         private IVpnConnectionManagerGrpc Proxy => _service.Container.Resolve<IVpnConnectionManagerGrpc>();
@@ -71,8 +66,7 @@ namespace LorbeRel.Service.Tests
 
         public void Dispose()
         {
-            _callbackPipe.Stop();
-            _appContainer.Dispose();
+            _callbackPipe.Dispose();
             // The service container is not disposed: the proxy handles the engine's last status events in
             // async void handlers that may still resolve from it after the test returns.
         }

@@ -1,4 +1,7 @@
-// Stand-in for the restarter client: no restarter helper exists here, so a restart request is logged and counted.
+// Stand-in for the restarter client: no restarter helper exists here, so it restarts the service's entry
+// in the service-manager stand-in itself and answers whether that entry could be restarted.
+using System;
+using System.ServiceProcess;
 using Melranex.Logging;
 using Melranex.Logging.Abstractions;
 
@@ -6,15 +9,25 @@ namespace Restarter.Client
 {
     public class RestarterClient : IServiceRestarter
     {
-        private static readonly ILog Logger = LogProvider.GetCurrentClassLogger();
+        public const string ServiceName = "LorbeRelService";
 
-        public int RestartRequests { get; private set; }
+        private static readonly ILog Logger = LogProvider.GetCurrentClassLogger();
 
         public bool Restart()
         {
-            RestartRequests++;
-            Logger.Info($"Restart() requested (request {RestartRequests})");
-            return true;
+            var service = new ServiceController { ServiceName = ServiceName };
+            try
+            {
+                service.Stop();
+                service.Start();
+                Logger.Info($"Service {ServiceName} restarted");
+                return true;
+            }
+            catch (InvalidOperationException e)
+            {
+                Logger.Warn($"Service {ServiceName} not restarted: {e.Message}");
+                return false;
+            }
         }
     }
 }

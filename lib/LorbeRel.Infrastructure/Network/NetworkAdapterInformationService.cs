@@ -10,14 +10,12 @@ namespace LorbeRel.Infrastructure.Network
 {
     public class NetworkAdapterInformationService : INetworkAdapterInformationService
     {
-        // The main adapter is the working physical one that carries the default route.
+        // The main adapter is a working one, not the VPN's, with an IPv4 address and a gateway.
         public NetworkAdapterInformation GetMainNetworkAdapterInformation()
         {
-            var adapter = ActiveAdapters()
-                .Where(a => !IsVpnAdapter(a))
-                .OrderByDescending(a => a.GetIPProperties().GatewayAddresses.Any(g => g.Address.AddressFamily == AddressFamily.InterNetwork))
-                .FirstOrDefault();
-            return adapter == null ? null : ToInformation(adapter);
+            return Find(a => !IsVpnAdapter(a)
+                && a.GetIPProperties().UnicastAddresses.Any(u => u.Address.AddressFamily == AddressFamily.InterNetwork)
+                && a.GetIPProperties().GatewayAddresses.Any());
         }
 
         public NetworkAdapterInformation GetVpnNetworkAdapterInformation()
