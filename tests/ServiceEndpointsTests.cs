@@ -85,27 +85,39 @@ namespace LorbeRel.Service.Tests
         }
 
         [Fact]
-        public async Task CertificateSentAsBase64OverThePipeBecomesTrusted()
+        public async Task CertificateSentAsBase64OverThePipeBecomesTrustedWithTheCertificatesItSigned()
         {
+            using var cert = SelfSigned("CN=test ca");
             using var rsa = RSA.Create(2048);
-            using var cert = new CertificateRequest("CN=test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-                .CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(1));
+            using var server = new CertificateRequest("CN=server", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .Create(cert, cert.NotBefore, cert.NotAfter, new byte[] { 1 });
+            using var stranger = SelfSigned("CN=stranger");
             var validator = C.Resolve<ICertificateValidator>();
-            Assert.False(validator.IsValid(cert, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.False(validator.IsValid(server, null, SslPolicyErrors.RemoteCertificateChainErrors));
 
             var pipe = "LorbeRelTest-" + Guid.NewGuid().ToString("N");
-            var server = new IpcServer(C, pipe);
-            server.Start();
+            var ipc = new IpcServer(C, pipe);
+            ipc.Start();
             try
             {
                 Assert.Equal(0, await IpcClient.Program.Main(new[] { "--pipe", pipe, "call", "ICertificatesGrpc", "AddTrustedCertificate", Convert.ToBase64String(cert.RawData) }));
             }
             finally
             {
-                server.Stop();
+                ipc.Stop();
             }
 
             Assert.True(validator.IsValid(cert, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.True(validator.IsValid(server, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.False(validator.IsValid(stranger, null, SslPolicyErrors.RemoteCertificateChainErrors));
+        }
+
+        private static X509Certificate2 SelfSigned(string subject)
+        {
+            using var rsa = RSA.Create(2048);
+            var request = new CertificateRequest(subject, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            return request.CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(1));
         }
 
         [Fact]

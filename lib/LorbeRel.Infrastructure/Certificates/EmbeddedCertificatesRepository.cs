@@ -33,12 +33,25 @@ namespace LorbeRel.Infrastructure.Certificates
             _log.Info($"Trusted certificate added: {certificate.Subject} ({certificate.Thumbprint})");
         }
 
+        // A trusted certificate itself, or one whose chain ends at a trusted certificate.
         public bool IsTrusted(X509Certificate2 certificate)
         {
+            X509Certificate2[] trusted;
             lock (_lock)
             {
-                return _trusted.Any(c => c.Thumbprint == certificate.Thumbprint);
+                trusted = _trusted.ToArray();
             }
+
+            if (trusted.Any(c => c.Thumbprint == certificate.Thumbprint))
+            {
+                return true;
+            }
+
+            using var chain = new X509Chain();
+            chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+            chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+            chain.ChainPolicy.CustomTrustStore.AddRange(trusted);
+            return trusted.Length > 0 && chain.Build(certificate);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace LorbeRel.Infrastructure.Windows.Certificates
         }
 
         // A chain the system accepts is valid; otherwise the server certificate must be one the
-        // app added as trusted (AddTrustedCertificate).
+        // app added as trusted (AddTrustedCertificate), or be signed by one.
         public bool IsValid(X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
         {
             if (errors == SslPolicyErrors.None)
