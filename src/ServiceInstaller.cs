@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.ServiceProcess;
 using LorbeRel.Service.HealthCheck;
 using Melranex.Logging;
@@ -14,11 +13,11 @@ namespace LorbeRel.Service
 
         public static ServiceState GetServiceStatus(string serviceName)
         {
-            var service = Find(serviceName);
+            var service = ServiceManagerState.Get(serviceName);
             return service == null ? ServiceState.NotFound : (ServiceState)service.Status;
         }
 
-        public static bool ServiceIsInstalled(string serviceName) => Find(serviceName) != null;
+        public static bool ServiceIsInstalled(string serviceName) => ServiceManagerState.Get(serviceName) != null;
 
         // The group is the Windows load-order group; the service manager stand-in has no such field.
         public static void InstallAndStart(string serviceName, string displayName, string fileName, string group, bool autoStart = true)
@@ -62,8 +61,5 @@ namespace LorbeRel.Service
 
         public static bool ChangeStartType(string serviceName, bool autoStart) =>
             ServiceManagerState.SetStartType(serviceName, autoStart);
-
-        private static ServiceController Find(string serviceName) =>
-            ServiceController.GetServices().FirstOrDefault(s => string.Equals(s.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase));
     }
 }

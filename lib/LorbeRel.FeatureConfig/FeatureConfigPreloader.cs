@@ -18,12 +18,10 @@ namespace LorbeRel.FeatureConfig
             _featureConfigs = featureConfigs;
         }
 
-        public Task PreloadTask { get; private set; } = Task.CompletedTask;
-
         // Downloads may take long, so start-up does not wait for them.
         public Task OnAfterStartup()
         {
-            PreloadTask = Task.WhenAll(_featureConfigs.Select(Preload));
+            _ = Task.WhenAll(_featureConfigs.Select(Preload));
             return Task.CompletedTask;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the analytics library: keeps the logging setup in memory, creates the database folder and logs.
+// Stand-in for the analytics library: creates the database folder and logs the logging setup.
 using System.IO;
 using LibMoose.LorbeRelApp.Interfaces;
 using Melranex.Logging;
@@ -10,12 +10,9 @@ namespace LibMoose.LorbeRelApp
     {
         private readonly ILog _log = LogProvider.GetCurrentClassLogger();
 
-        public string DatabasePath { get; private set; }
-
         public void Init(string databasePath, string appVersion, string appName, bool isProd)
         {
             _log.Info($"LibMoose logging init: database {databasePath}, version {appVersion}, app {appName}, prod {isProd}");
-            DatabasePath = databasePath;
             var folder = Path.GetDirectoryName(databasePath);
             if (!string.IsNullOrEmpty(folder))
             {

@@ -1,4 +1,4 @@
-// Stand-in for the packet NAT engine: keeps the routing state in memory, logs every call and reports clients as they are added or removed.
+// Stand-in for the packet NAT engine: logs every call and reports clients as they are added or removed.
 using LorbeRel.Nat.Entities;
 using LorbeRel.Nat.Interfaces;
 using LorbeRel.Nat.Mapping;
@@ -7,22 +7,19 @@ namespace LorbeRel.Nat
 {
     public class NatBuilder : INatBuilder
     {
-        private string _adapterIndex;
-
         public NatOptions Options { get; } = new NatOptions();
 
         public INatConfiguration Start(INatConfiguration previousConfiguration)
         {
             Log($"Start(previousConfiguration: {(previousConfiguration == null ? "null" : "set")})");
-            (previousConfiguration as NatConfiguration)?.Stop();
+            previousConfiguration?.Stop();
 
-            return new NatConfiguration(Options, _adapterIndex);
+            return new NatConfiguration(Options);
         }
 
         public void EnableAdapterRouting(string adapterIndex)
         {
             Log($"EnableAdapterRouting(adapterIndex: {adapterIndex})");
-            _adapterIndex = adapterIndex;
         }
 
         private void Log(string message) => NatConfiguration.Log(Options, MelranexLogLevel.Info, $"NatBuilder.{message}");

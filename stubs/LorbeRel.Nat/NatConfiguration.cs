@@ -1,4 +1,4 @@
-// Stand-in for a running configuration of the packet NAT engine: client list, per-client rights and target device kept in memory.
+// Stand-in for a running configuration of the packet NAT engine: keeps the client list, reports its changes and logs every call.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,20 +15,14 @@ namespace LorbeRel.Nat
     {
         private static readonly ILog _log = LogProvider.GetCurrentClassLogger();
         private readonly NatOptions _options;
-        private readonly Dictionary<Ip4, ClientRights> _rights = new Dictionary<Ip4, ClientRights>();
         private readonly object _lock = new object();
         private HashSet<IPAddress> _clients = new HashSet<IPAddress>();
         private bool _stopped;
 
-        public NatConfiguration(NatOptions options, string adapterIndex)
+        public NatConfiguration(NatOptions options)
         {
             _options = options;
-            AdapterIndex = adapterIndex;
         }
-
-        public string AdapterIndex { get; }
-
-        public bool IsVpnTarget { get; private set; }
 
         public IPAddress[] Clients
         {
@@ -63,11 +57,6 @@ namespace LorbeRel.Nat
         public void SetClientsRights(Ip4 client, ClientRights rights)
         {
             Log(_options, MelranexLogLevel.Info, $"NatRouting.SetClientsRights(client: {client}, rights: {rights})");
-
-            lock (_lock)
-            {
-                _rights[client] = rights;
-            }
         }
 
         public void Stop()
@@ -86,7 +75,6 @@ namespace LorbeRel.Nat
                 _stopped = true;
                 clients = _clients.ToArray();
                 _clients.Clear();
-                _rights.Clear();
             }
 
             foreach (var client in clients)
@@ -98,7 +86,6 @@ namespace LorbeRel.Nat
         public void SetTargetDevice(bool isVpnOn)
         {
             Log(_options, MelranexLogLevel.Info, $"NatConfiguration.SetTargetDevice(isVpnOn: {isVpnOn})");
-            IsVpnTarget = isVpnOn;
         }
 
         internal static void Log(NatOptions options, MelranexLogLevel level, string message)

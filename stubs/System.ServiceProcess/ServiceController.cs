@@ -20,15 +20,13 @@ namespace System.ServiceProcess
         public void Start()
         {
             Logger.Info($"Start(\"{ServiceName}\")");
-            GetRecord();
-            ServiceManagerState.SetStatus(ServiceName, ServiceControllerStatus.Running);
+            SetStatus(ServiceControllerStatus.Running);
         }
 
         public void Stop()
         {
             Logger.Info($"Stop(\"{ServiceName}\")");
-            GetRecord();
-            ServiceManagerState.SetStatus(ServiceName, ServiceControllerStatus.Stopped);
+            SetStatus(ServiceControllerStatus.Stopped);
         }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
@@ -45,8 +43,17 @@ namespace System.ServiceProcess
             }
         }
 
-        // As the real controller: a service that is not installed makes every query throw.
-        private ServiceRecord GetRecord() =>
-            ServiceManagerState.Get(ServiceName) ?? throw new InvalidOperationException($"Service {ServiceName} was not found on computer '.'.");
+        // As the real controller: a service that is not installed makes every query and command throw.
+        private ServiceRecord GetRecord() => ServiceManagerState.Get(ServiceName) ?? throw NotFound();
+
+        private void SetStatus(ServiceControllerStatus status)
+        {
+            if (!ServiceManagerState.SetStatus(ServiceName, status))
+            {
+                throw NotFound();
+            }
+        }
+
+        private InvalidOperationException NotFound() => new InvalidOperationException($"Service {ServiceName} was not found on computer '.'.");
     }
 }

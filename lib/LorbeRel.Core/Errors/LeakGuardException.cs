@@ -12,12 +12,6 @@ namespace LorbeRel.Core.Errors
         public LeakGuardException(string message, Exception inner, string methodName, string serviceStatus)
             : base($"{message} (method: {methodName}, driver service status: {serviceStatus})", inner)
         {
-            MethodName = methodName;
-            ServiceStatus = serviceStatus;
         }
-
-        public string MethodName { get; }
-
-        public string ServiceStatus { get; }
     }
 }

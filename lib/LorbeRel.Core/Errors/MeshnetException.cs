@@ -7,11 +7,8 @@ namespace LorbeRel.Core.Errors
         public MeshnetException(MeshnetExceptionType type, string message, Exception innerException)
             : base(message, innerException)
         {
-            Type = type;
             Data["MeshnetExceptionType"] = type.ToString();
         }
-
-        public MeshnetExceptionType Type { get; }
 
         public void Add(string key, object value)
         {

@@ -8,9 +8,6 @@ namespace LorbeRel.Core.Errors
         public TelioMeshnetException(VpnManagerError error)
             : base(error?.ErrorMessage)
         {
-            Error = error;
         }
-
-        public VpnManagerError Error { get; }
     }
 }

@@ -29,7 +29,7 @@ namespace LorbeRel.Core.PeriodicTasks
             _action = action;
             _id = GetTaskId(action);
 
-            var dueTime = scheduleStartImmediately ? TimeSpan.Zero : GetDueTime();
+            var dueTime = scheduleStartImmediately ? TimeSpan.Zero : _interval;
             _log.Info($"Periodic task {_id} ({action.Method.DeclaringType?.Name}.{action.Method.Name}) starts in {dueTime}, interval {_interval}");
 
             _timer?.Dispose();
@@ -58,18 +58,6 @@ namespace LorbeRel.Core.PeriodicTasks
                 {
                 }
             }
-        }
-
-        private TimeSpan GetDueTime()
-        {
-            var lastRun = _timeManager.GetLastRunTime(_id);
-            if (lastRun is null)
-            {
-                return _interval;
-            }
-
-            var remaining = lastRun.Value + _interval - DateTime.UtcNow;
-            return remaining < TimeSpan.Zero ? TimeSpan.Zero : remaining > _interval ? _interval : remaining;
         }
 
         // The id follows the action's method, so a task keeps its run times across restarts.

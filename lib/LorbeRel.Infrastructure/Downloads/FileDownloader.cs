@@ -33,12 +33,6 @@ namespace LorbeRel.Infrastructure.Downloads
             return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
         }
 
-        public async Task<byte[]> GetFileBytesAsync(string location)
-        {
-            using var response = await GetAsync(location).ConfigureAwait(false);
-            return await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-        }
-
         private async Task<HttpResponseMessage> GetAsync(string location)
         {
             var response = await _httpClient.GetAsync(_urlRotator.Combine(location)).ConfigureAwait(false);

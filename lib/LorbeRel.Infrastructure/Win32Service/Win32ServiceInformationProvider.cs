@@ -1,35 +1,19 @@
-using System;
-using System.Linq;
-using System.ServiceProcess;
 using LorbeRel.Core.Contracts.Models.Resiliency;
 using LorbeRel.Core.Interfaces;
+using LorbeRel.Service;
+using LorbeRel.Service.HealthCheck;
 
 namespace LorbeRel.Infrastructure.Win32Service
 {
     public class Win32ServiceInformationProvider : IServiceInformationProvider
     {
-        public bool IsServiceInstalled(string serviceName)
-        {
-            return Find(serviceName) != null;
-        }
+        public bool IsServiceInstalled(string serviceName) => ServiceInstaller.ServiceIsInstalled(serviceName);
 
-        // An absent service has no status: -1, the value callers start from.
+        // An absent service has no status: -1, the value callers start from. The other values are the same.
         public ServiceStatus GetServiceStatus(string serviceName)
         {
-            var service = Find(serviceName);
-            if (service == null)
-            {
-                return (ServiceStatus)(-1);
-            }
-
-            var status = service.Status;
-            return Enum.TryParse<ServiceStatus>(status.ToString(), out var mapped) ? mapped : (ServiceStatus)(int)status;
-        }
-
-        private static ServiceController Find(string serviceName)
-        {
-            return ServiceController.GetServices()
-                .FirstOrDefault(s => string.Equals(s.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase));
+            var state = ServiceInstaller.GetServiceStatus(serviceName);
+            return state == ServiceState.NotFound ? (ServiceStatus)(-1) : (ServiceStatus)state;
         }
     }
 }

@@ -35,8 +35,6 @@ namespace LorbeRel.Shared.Modules
                         .OnlyIf(registry => !interfaces.Any(i => !i.IsClosedTypeOf(typeof(INotificationHandler<>))
                             && registry.IsRegistered(new TypedService(i))));
                 }
-
-                builder.RegisterAssemblyTypes(assembly).AsClosedTypesOf(typeof(IRequestHandler<,>));
             }
         }
     }

@@ -13,15 +13,16 @@ namespace Liberation.Diagnostics.Diagnostics
     public class LorbeRelDiagnostics
     {
         private readonly ILog _log = LogProvider.GetCurrentClassLogger();
-        private readonly (string Name, string Path)[] _folders;
+        private readonly (string Name, string Path, bool OnlyLogs)[] _folders;
 
         public LorbeRelDiagnostics(string appLogsDir, string serviceLogsDir, string diagnosticsDir, string userTempDir,
             string systemTempDir, string appDir, string updaterLogsDir)
         {
+            // The temp and app folders give only their own *.log files (they hold much else); the others are taken whole.
             _folders = new[]
             {
-                ("AppLogs", appLogsDir), ("ServiceLogs", serviceLogsDir), ("Diagnostics", diagnosticsDir), ("UserTemp", userTempDir),
-                ("SystemTemp", systemTempDir), ("App", appDir), ("UpdaterLogs", updaterLogsDir)
+                ("AppLogs", appLogsDir, false), ("ServiceLogs", serviceLogsDir, false), ("Diagnostics", diagnosticsDir, false),
+                ("UserTemp", userTempDir, true), ("SystemTemp", systemTempDir, true), ("App", appDir, true), ("UpdaterLogs", updaterLogsDir, false)
             };
         }
 
@@ -40,9 +41,9 @@ namespace Liberation.Diagnostics.Diagnostics
                         writer.WriteLine($"Installed apps requested: {settings?.IncludeInstalledApps}");
                     }
 
-                    foreach (var (name, folder) in _folders)
+                    foreach (var (name, folder, onlyLogs) in _folders)
                     {
-                        AddFolder(archive, name, folder);
+                        AddFolder(archive, name, folder, onlyLogs);
                     }
                 }
 
@@ -51,8 +52,7 @@ namespace Liberation.Diagnostics.Diagnostics
             });
         }
 
-        // The temp and app folders give only their own *.log files (they hold much else); the log folders are taken whole.
-        private void AddFolder(ZipArchive archive, string name, string folder)
+        private void AddFolder(ZipArchive archive, string name, string folder, bool onlyLogs)
         {
             // The callers join Windows paths with backslashes.
             folder = folder?.Replace('\\', Path.DirectorySeparatorChar);
@@ -62,7 +62,6 @@ namespace Liberation.Diagnostics.Diagnostics
                 return;
             }
 
-            var onlyLogs = name is "UserTemp" or "SystemTemp" or "App";
             var options = new EnumerationOptions { RecurseSubdirectories = !onlyLogs, IgnoreInaccessible = true };
             foreach (var file in Directory.EnumerateFiles(folder, onlyLogs ? "*.log" : "*", options))
             {

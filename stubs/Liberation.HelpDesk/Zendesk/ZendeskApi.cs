@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -55,8 +54,7 @@ namespace Liberation.HelpDesk.Zendesk
             }
 
             var json = JObject.Parse(text);
-            var id = json["id"] ?? json.SelectTokens("$..id").FirstOrDefault();
-            return id ?? throw new InvalidDataException($"Help desk {relativeUri} answered without an id: {text}");
+            return json["id"] ?? throw new InvalidDataException($"Help desk {relativeUri} answered without an id: {text}");
         }
     }
 }

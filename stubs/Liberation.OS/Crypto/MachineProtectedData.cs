@@ -47,10 +47,11 @@ namespace Liberation.OS.Crypto
         private static byte[] LoadKey()
         {
             const string machineIdPath = "/etc/machine-id";
+            var machineId = File.Exists(machineIdPath) ? File.ReadAllText(machineIdPath).Trim() : "";
             byte[] secret;
-            if (File.Exists(machineIdPath) && File.ReadAllText(machineIdPath).Trim().Length > 0)
+            if (machineId.Length > 0)
             {
-                secret = Encoding.UTF8.GetBytes(File.ReadAllText(machineIdPath).Trim());
+                secret = Encoding.UTF8.GetBytes(machineId);
             }
             else
             {

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Melranex.Logging;
 using Melranex.Logging.Abstractions;
-using Newtonsoft.Json.Linq;
 
 namespace Melranex.Communication.Ipc.Discovery
 {
@@ -60,36 +59,14 @@ namespace Melranex.Communication.Ipc.Discovery
 
     public class PipeCallProxy : DispatchProxy
     {
-        private static readonly MethodInfo ConvertMethod = typeof(PipeCallProxy).GetMethod(nameof(ConvertResult), BindingFlags.NonPublic | BindingFlags.Static);
-
         internal string Service { get; set; }
 
         internal StreamReader Reader { get; set; }
 
         internal StreamWriter Writer { get; set; }
 
-        protected override object Invoke(MethodInfo targetMethod, object[] args)
-        {
-            var reply = IpcJson.CallAsync(Reader, Writer, Service, targetMethod.Name, args);
-            var returnType = targetMethod.ReturnType;
-            if (returnType == typeof(Task))
-            {
-                return reply;
-            }
-
-            if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(Task<>))
-            {
-                return ConvertMethod.MakeGenericMethod(returnType.GetGenericArguments()[0]).Invoke(null, new object[] { reply });
-            }
-
-            var result = reply.GetAwaiter().GetResult();
-            return returnType == typeof(void) || result == null ? null : result.ToObject(returnType, IpcJson.Serializer);
-        }
-
-        private static async Task<TResult> ConvertResult<TResult>(Task<JToken> reply)
-        {
-            var result = await reply;
-            return result == null ? default : result.ToObject<TResult>(IpcJson.Serializer);
-        }
+        // Every callback contract method returns a plain Task: the reply's task is it.
+        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
+            IpcJson.CallAsync(Reader, Writer, Service, targetMethod.Name, args);
     }
 }
