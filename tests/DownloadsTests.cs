@@ -25,7 +25,7 @@ namespace LorbeRel.Service.Tests
             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorbeRel", "remote.json");
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "lorberel-downloads-" + Guid.NewGuid().ToString("N"));
-        private readonly string _savedRemoteJson = File.Exists(RemoteJson) ? File.ReadAllText(RemoteJson) : null;
+        private readonly SavedFile _savedRemoteJson = new SavedFile(RemoteJson);
 
         public DownloadsTests() => Directory.CreateDirectory(_dir);
 
@@ -33,14 +33,7 @@ namespace LorbeRel.Service.Tests
         public void Dispose()
         {
             Directory.Delete(_dir, true);
-            if (_savedRemoteJson == null && File.Exists(RemoteJson))
-            {
-                File.Delete(RemoteJson);
-            }
-            else if (_savedRemoteJson != null)
-            {
-                File.WriteAllText(RemoteJson, _savedRemoteJson);
-            }
+            _savedRemoteJson.Dispose();
         }
 
         [Fact]

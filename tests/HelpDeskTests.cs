@@ -31,7 +31,7 @@ namespace LorbeRel.Service.Tests
         private readonly MelranexContainer _service = ServiceContainerBuilder.Build();
         private readonly HelpDeskCallbackRecorder _app = new();
         private readonly AppCallbackPipe<IHelpDeskEventCallbackGrpc> _callbackPipe;
-        private readonly string _home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string _home = Directory.CreateTempSubdirectory().FullName;
 
         // The help desk base URL is a setting of the program's config: point it at the local server.
         public HelpDeskTests()

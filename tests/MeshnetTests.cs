@@ -29,24 +29,20 @@ namespace LorbeRel.Service.Tests
     {
         private const string CryptographyKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Cryptography";
         private const string TcpipKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\Tcpip\Parameters";
-        private static readonly string RegistryFile = Path.Combine(Path.GetDirectoryName(ServiceManagerState.FilePath), "registry.json");
 
         private readonly MelranexContainer _container = ServiceContainerBuilder.Build();
         private readonly string _meshnetFolder;
-        private readonly Dictionary<string, byte[]> _savedFiles = new Dictionary<string, byte[]>();
+        private readonly SavedFile[] _savedFiles;
         private readonly Dictionary<string, JToken> _savedKeys = new Dictionary<string, JToken>();
 
         public MeshnetTests()
         {
             _meshnetFolder = Path.Combine(_container.Resolve<IDirectoryPathProvider>().GetProgramDataPath(), "Meshnet");
-            foreach (var file in new[] { KeysFile, UuidFile })
-            {
-                _savedFiles[file] = File.Exists(file) ? File.ReadAllBytes(file) : null;
-            }
+            _savedFiles = new[] { new SavedFile(KeysFile), new SavedFile(UuidFile) };
 
             foreach (var key in new[] { CryptographyKey, TcpipKey })
             {
-                _savedKeys[key] = ReadRegistry()[key];
+                _savedKeys[key] = StandInState.ReadRegistry()[key];
             }
         }
 
@@ -61,22 +57,12 @@ namespace LorbeRel.Service.Tests
             _container.Dispose();
             foreach (var saved in _savedFiles)
             {
-                if (saved.Value == null)
-                {
-                    if (File.Exists(saved.Key))
-                    {
-                        File.Delete(saved.Key);
-                    }
-                }
-                else
-                {
-                    File.WriteAllBytes(saved.Key, saved.Value);
-                }
+                saved.Dispose();
             }
 
             foreach (var saved in _savedKeys)
             {
-                SetRegistryKey(saved.Key, saved.Value);
+                StandInState.SetRegistryKey(saved.Key, saved.Value);
             }
         }
 
@@ -106,18 +92,18 @@ namespace LorbeRel.Service.Tests
         public async Task MachineUuidComesFromStorageThenRegistryThenANewGuid()
         {
             const string registryGuid = "5a7c1e20-3b4d-4e5f-8a9b-0c1d2e3f4a5b";
-            SetRegistryKey(CryptographyKey, null);
+            StandInState.SetRegistryKey(CryptographyKey, null);
             await Tunnel.CleanupKeys();
 
             var generated = await Tunnel.GetMachineUUID();
             Assert.True(Guid.TryParse(generated, out _));
-            SetRegistryKey(CryptographyKey, new JObject { ["MachineGuid"] = registryGuid });
+            StandInState.SetRegistryKey(CryptographyKey, new JObject { ["MachineGuid"] = registryGuid });
             Assert.Equal(generated, await Tunnel.GetMachineUUID());
 
             // A blank stored value counts as missing: the registry value is taken and stored.
             File.WriteAllText(UuidFile, MachineProtectedData.Encrypt("  "));
             Assert.Equal(registryGuid, await Tunnel.GetMachineUUID());
-            SetRegistryKey(CryptographyKey, null);
+            StandInState.SetRegistryKey(CryptographyKey, null);
             Assert.Equal(registryGuid, await Tunnel.GetMachineUUID());
         }
 
@@ -147,7 +133,7 @@ namespace LorbeRel.Service.Tests
 
             Assert.Equal(MeshnetReturnStatus.Failed, await service.ReapplyPeersPermissions(new[] { "100.64.7.3", "no-address" }));
             Assert.Contains("100.64.7.2", ((PacketDivertManager)_container.Resolve<IPacketDivertManager>()).ActiveRules["MeshnetLayers"]);
-            Assert.Equal(0, (int)ReadRegistry()[TcpipKey]["IpEnableRouter"]);
+            Assert.Equal(0, (int)StandInState.ReadRegistry()[TcpipKey]["IpEnableRouter"]);
         }
 
         [Fact]
@@ -229,25 +215,6 @@ namespace LorbeRel.Service.Tests
         }
 
         private static byte[] Xor(byte[] data, string key) => data.Select((b, i) => (byte)(b ^ key[i % key.Length])).ToArray();
-
-        private static JObject ReadRegistry() => File.Exists(RegistryFile) ? JObject.Parse(File.ReadAllText(RegistryFile)) : new JObject();
-
-        // A null key removes it (the registry stand-in has no delete).
-        private static void SetRegistryKey(string name, JToken key)
-        {
-            var keys = ReadRegistry();
-            if (key == null)
-            {
-                keys.Remove(name);
-            }
-            else
-            {
-                keys[name] = key;
-            }
-
-            Directory.CreateDirectory(Path.GetDirectoryName(RegistryFile));
-            File.WriteAllText(RegistryFile, keys.ToString());
-        }
 
         public class FailingPacketDivert : DispatchProxy
         {

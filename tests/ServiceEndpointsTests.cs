@@ -33,8 +33,6 @@ using Xunit;
 
 namespace LorbeRel.Service.Tests
 {
-    // The IPC client writes to Console.
-    [Collection("Console")]
     public class ServiceEndpointsTests : IDisposable
     {
         private const string Updater = "MelranexUpdaterService";
@@ -149,7 +147,7 @@ namespace LorbeRel.Service.Tests
             }
             finally
             {
-                Restore(RestarterClient.ServiceName, before);
+                StandInState.RestoreService(RestarterClient.ServiceName, before);
             }
         }
 
@@ -172,19 +170,19 @@ namespace LorbeRel.Service.Tests
                 var events = C.Resolve<IEventsGrpc>();
                 ServiceManagerState.Uninstall(Updater);
                 await HealthChecker().OnAfterStartup();
-                await WaitFor(() => events.GetEvents(nameof(UpdaterServiceInstallFailed)).Result.Length > 0);
+                await Wait.Until(() => events.GetEvents(nameof(UpdaterServiceInstallFailed)).Result.Length > 0);
                 Assert.Single(await events.GetEvents(nameof(UpdaterServiceNotInstalled)));
                 Assert.Contains("Setup file does not exist", (await events.GetEvents(nameof(UpdaterServiceInstallFailed)))[0]);
 
                 ServiceManagerState.Install(Updater, "Updater", "/opt/updater", ServiceStartMode.Automatic);
                 await HealthChecker().OnAfterStartup();
-                await WaitFor(() => ServiceManagerState.Get(Updater).Status == ServiceControllerStatus.Running);
+                await Wait.Until(() => ServiceManagerState.Get(Updater).Status == ServiceControllerStatus.Running);
                 Assert.Equal(new[] { "{\"Type\":\"UpdaterServiceStateChanged\",\"Data\":{\"Status\":\"Stopped\"}}" },
                     await events.GetEvents(nameof(UpdaterServiceStateChanged)));
             }
             finally
             {
-                Restore(Updater, before);
+                StandInState.RestoreService(Updater, before);
             }
         }
 
@@ -207,32 +205,12 @@ namespace LorbeRel.Service.Tests
             public string GetServiceVersionPath() => dir;
         }
 
-        private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private static string TempDir() => Directory.CreateTempSubdirectory().FullName;
 
         private static IPeriodicTaskFactory TaskFactory(string dir) => new PeriodicTaskFactory(new PeriodicTasksTimeManager(
             new ServicePeriodicTasksTimesStorage(new SettingsManager(new ServiceSettingsStorage(new TempPaths(dir))))));
 
         private UpdaterServiceHealthChecker HealthChecker() => new UpdaterServiceHealthChecker(new Win32ServiceInformationProvider(),
             C.Resolve<IEventFacade>(), TaskFactory(TempDir()), new ServiceInstallerWrapper(), C.Resolve<IUpdaterServiceInstaller>());
-
-        private static void Restore(string name, ServiceRecord before)
-        {
-            ServiceManagerState.Uninstall(name);
-            if (before != null)
-            {
-                ServiceManagerState.Install(name, before.DisplayName, before.Path, before.StartType);
-                ServiceManagerState.SetStatus(name, before.Status);
-            }
-        }
-
-        private static async Task WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                await Task.Delay(50);
-            }
-
-            Assert.True(condition());
-        }
     }
 }

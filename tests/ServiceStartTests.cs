@@ -2,11 +2,13 @@ using System.IO.Pipes;
 using Autofac;
 using Autofac.Core;
 using LorbeRel.Service.Configuration;
+using LorbeRel.Service.Logging;
 using LorbeRel.Infrastructure.WindowsRegistry;
 using Melranex.Communication.Ipc;
 using Melranex.Communication.Ipc.Discovery;
 using Xunit;
 
+// The tests share the stand-ins' files, the settings file, the pipe names and the Console the IPC client writes to.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LorbeRel.Service.Tests
@@ -16,8 +18,6 @@ namespace LorbeRel.Service.Tests
         Task Notify(string message, int count);
     }
 
-    // Console output is captured by the IPC client calls, so these tests do not run in parallel with others.
-    [Collection("Console")]
     public class ServiceStartTests
     {
         [Fact]
@@ -96,7 +96,7 @@ namespace LorbeRel.Service.Tests
         [Fact]
         public async Task ProgramServesItsPipeAndRunsTheShutdownHooksOnSigterm()
         {
-            var log = Path.Combine(ServiceLogsFolder, $"service-{DateTime.Now:yyyy-MM-dd}.nwl");
+            var log = ServiceLogsPaths.GetServiceLogsPath().Replace("${shortdate}", $"{DateTime.Now:yyyy-MM-dd}");
             var offset = File.Exists(log) ? new FileInfo(log).Length : 0;
             var registry = new WindowsRegistryFacade();
             registry.AddUpdaterProduct("LorbeRel", "");
@@ -143,9 +143,6 @@ namespace LorbeRel.Service.Tests
                 Assert.NotEqual(0, service.ExitCode);
             });
         }
-
-        private static readonly string ServiceLogsFolder = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorbeRel", "logs");
 
         // The service program as built beside the tests, from the moment it answers on its pipe; killed if a test leaves it running.
         private static async Task RunProgram(Func<System.Diagnostics.Process, Task> test)

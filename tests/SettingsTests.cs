@@ -26,29 +26,17 @@ using OsProcess = System.Diagnostics.Process;
 namespace LorbeRel.Service.Tests
 {
     // Writes the real settings file; Dispose puts it back.
-    [Collection("SettingsFile")]
     public class SettingsTests : IDisposable
     {
-        private readonly string _settingsFile;
-        private readonly byte[] _savedSettings;
+        private readonly string _settingsFile = Path.Combine(new DirectoryPathProvider().GetServiceVersionPath(), "lorberel-service.config");
+        private readonly SavedFile _savedSettings;
 
         public SettingsTests()
         {
-            _settingsFile = Path.Combine(new DirectoryPathProvider().GetServiceVersionPath(), "lorberel-service.config");
-            _savedSettings = File.Exists(_settingsFile) ? File.ReadAllBytes(_settingsFile) : null;
+            _savedSettings = new SavedFile(_settingsFile);
         }
 
-        public void Dispose()
-        {
-            if (_savedSettings == null)
-            {
-                File.Delete(_settingsFile);
-            }
-            else
-            {
-                File.WriteAllBytes(_settingsFile, _savedSettings);
-            }
-        }
+        public void Dispose() => _savedSettings.Dispose();
 
         [Fact]
         public async Task KillSwitchSettingsComeBackAfterRestartAndThePauseDoesNot()
@@ -91,10 +79,7 @@ namespace LorbeRel.Service.Tests
             {
                 if (!process.HasExited)
                 {
-                    if (!process.HasExited)
-            {
-                process.Kill();
-            }
+                    process.Kill();
                 }
 
                 Directory.Delete(folder, true);

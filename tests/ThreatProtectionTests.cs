@@ -19,21 +19,18 @@ namespace LorbeRel.Service.Tests
         private const string TpService = "dravirel-threatprotection-service";
         private const string WinDivertKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\WinDivert";
 
-        // The registry stand-in's file, beside the service manager's (the stand-in type clashes with the framework's here).
-        private static readonly string RegistryFile = Path.Combine(Path.GetDirectoryName(ServiceManagerState.FilePath), "registry.json");
-
         private readonly bool _hadServicesFile = File.Exists(ServiceManagerState.FilePath);
         private readonly ServiceRecord _savedTp = ServiceManagerState.Get(TpService);
         private readonly ServiceRecord _savedWinDivert = ServiceManagerState.Get("WinDivert");
-        private readonly JToken _savedWinDivertKey = ReadRegistry()[WinDivertKey];
+        private readonly JToken _savedWinDivertKey = StandInState.ReadRegistry()[WinDivertKey];
         private readonly MelranexContainer _container = ServiceContainerBuilder.Build();
 
         public void Dispose()
         {
             _container.Dispose();
-            Restore(TpService, _savedTp);
-            Restore("WinDivert", _savedWinDivert);
-            SetWinDivertKey(_savedWinDivertKey);
+            StandInState.RestoreService(TpService, _savedTp);
+            StandInState.RestoreService("WinDivert", _savedWinDivert);
+            StandInState.SetRegistryKey(WinDivertKey, _savedWinDivertKey);
             if (!_hadServicesFile && ServiceManagerState.GetAll().Count == 0)
             {
                 File.Delete(ServiceManagerState.FilePath);
@@ -128,46 +125,12 @@ namespace LorbeRel.Service.Tests
                 ? @"\??\" + Path.Combine(productFolder, "WinDivert64.sys")
                 : Path.TrimEndingDirectorySeparator(productFolder) + "-other" + Path.DirectorySeparatorChar + "WinDivert64.sys";
             ServiceManagerState.Install("WinDivert", "WinDivert", imagePath, ServiceStartMode.Manual);
-            SetWinDivertKey(new JObject { ["ImagePath"] = imagePath });
+            StandInState.SetRegistryKey(WinDivertKey, new JObject { ["ImagePath"] = imagePath });
 
             Assert.Equal(expected, await grpc.DetectWinDivert());
             var installed = await grpc.GetInstalledWinDivert();
             Assert.Equal("WinDivert", installed.ServiceName);
             Assert.Equal(imagePath, installed.ImagePath);
-        }
-
-        private static JObject ReadRegistry() => File.Exists(RegistryFile) ? JObject.Parse(File.ReadAllText(RegistryFile)) : new JObject();
-
-        // A null key removes it (the registry stand-in has no delete).
-        private static void SetWinDivertKey(JToken key)
-        {
-            var keys = ReadRegistry();
-            if (key == null && !keys.Remove(WinDivertKey))
-            {
-                return;
-            }
-
-            if (key != null)
-            {
-                keys[WinDivertKey] = key;
-            }
-
-            Directory.CreateDirectory(Path.GetDirectoryName(RegistryFile));
-            File.WriteAllText(RegistryFile, keys.ToString());
-        }
-
-        private static void Restore(string name, ServiceRecord saved)
-        {
-            if (ServiceManagerState.Get(name) != null)
-            {
-                ServiceManagerState.Uninstall(name);
-            }
-
-            if (saved != null)
-            {
-                ServiceManagerState.Install(saved.Name, saved.DisplayName, saved.Path, saved.StartType);
-                ServiceManagerState.SetStatus(saved.Name, saved.Status);
-            }
         }
 
         // Packet-divert driver whose rule enable fails; every other call answers with its default.

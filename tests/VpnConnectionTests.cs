@@ -44,8 +44,6 @@ namespace LorbeRel.Service.Tests
         }
     }
 
-    // Tests that serve the app's VPN callback pipe share its one name, so they do not run in parallel.
-    [Collection("VpnCallbackPipe")]
     public class VpnConnectionTests : IDisposable
     {
         private static readonly string TcpTemplateCopy = Path.Combine(
@@ -85,7 +83,7 @@ namespace LorbeRel.Service.Tests
             Assert.Contains("198.51.100.7", config);
             Assert.Contains("nl7.example.test", config);
             Assert.Equal("user", Engine.VpnStatus.Connection.UserName);
-            await Until(() => StatesOf(4007).Contains(VpnStateProxy.Connected));
+            await Wait.Until(() => StatesOf(4007).Contains(VpnStateProxy.Connected));
             await Task.Delay(20);
 
             var status = await proxy.GetCurrentConnection();
@@ -94,7 +92,7 @@ namespace LorbeRel.Service.Tests
             Assert.True(status.DurationSinceLastStateChange > TimeSpan.Zero);
 
             await proxy.Disconnect();
-            await Until(() => StatesOf(4007).Contains(VpnStateProxy.Disconnected));
+            await Wait.Until(() => StatesOf(4007).Contains(VpnStateProxy.Disconnected));
 
             // Connecting, Protected and Disconnecting are not reported to the app.
             Assert.Equal(new[] { VpnStateProxy.Connected, VpnStateProxy.Disconnected }, StatesOf(4007));
@@ -138,7 +136,7 @@ namespace LorbeRel.Service.Tests
             Assert.Equal(VpnErrorTypeProxy.Generic, error.Error.ErrorType);
             Assert.Equal(e.Message, error.Error.Message);
             Assert.Equal(VpnStateProxy.Disconnected, error.State);
-                        Assert.Equal(VpnState.Disconnected, Engine.VpnStatus.State);
+            Assert.Equal(VpnState.Disconnected, Engine.VpnStatus.State);
         }
 
         [Fact]
@@ -161,66 +159,56 @@ namespace LorbeRel.Service.Tests
             var connection = new VpnConnectionProxy { ServerIp = "198.51.100.10", ServerId = 4010, VpnProtocol = VpnProtocolProxy.OpenVpnUdp };
             await Engine.Connect(new VpnConnection(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ovpn"), "u", "p", "OpenVpn") { Tag = connection });
 
-            await Until(() => ErrorsOf(4010).Any());
+            await Wait.Until(() => ErrorsOf(4010).Any());
             var error = Assert.Single(ErrorsOf(4010));
             Assert.Equal(VpnErrorTypeProxy.ConfigNotFound, error.Error.ErrorType);
-                        Assert.Equal(VpnState.Disconnected, Engine.VpnStatus.State);
+            Assert.Equal(VpnState.Disconnected, Engine.VpnStatus.State);
             Assert.Empty(StatesOf(4010));
         }
 
         [Fact]
         public async Task FailedDownloadFallsBackToTheLastGoodFileCopy()
         {
-            var saved = File.Exists(TcpTemplateCopy) ? await File.ReadAllTextAsync(TcpTemplateCopy) : null;
+            using var saved = new SavedFile(TcpTemplateCopy);
             using var server = new LocalServer();
             const string path = "/configs/templates/ovpn/tcp.xslt";
-            try
-            {
-                var good = (await File.ReadAllTextAsync(BundledTcpTemplate())).Replace("client&#10;", "# served&#10;client&#10;");
-                server.Files[path] = (200, good);
-                var online = new FileBackedOpenVpnConfigTemplate(VpnProtocol.OpenVpnTcp,
-                    new RemoteOpenVpnConfigTemplate(Downloader(server.Url), VpnProtocol.OpenVpnTcp));
-                Assert.Equal(good, await online.Read());
+            var good = (await File.ReadAllTextAsync(BundledTcpTemplate())).Replace("client&#10;", "# served&#10;client&#10;");
+            server.Files[path] = (200, good);
+            var online = new FileBackedOpenVpnConfigTemplate(VpnProtocol.OpenVpnTcp,
+                new RemoteOpenVpnConfigTemplate(Downloader(server.Url), VpnProtocol.OpenVpnTcp));
+            Assert.Equal(good, await online.Read());
 
-                // A download that is no template keeps the last good copy.
-                server.Files[path] = (200, "<html>maintenance</html>");
-                Assert.Equal(good, await online.Read());
-                Assert.Equal(good, await File.ReadAllTextAsync(TcpTemplateCopy));
+            // A download that is no template keeps the last good copy.
+            server.Files[path] = (200, "<html>maintenance</html>");
+            Assert.Equal(good, await online.Read());
+            Assert.Equal(good, await File.ReadAllTextAsync(TcpTemplateCopy));
 
-                var offline = new FileBackedOpenVpnConfigTemplate(VpnProtocol.OpenVpnTcp,
-                    new RemoteOpenVpnConfigTemplate(Downloader(ClosedUrl()), VpnProtocol.OpenVpnTcp));
-                Assert.Equal(good, await offline.Read());
-            }
-            finally
-            {
-                Restore(saved);
-            }
+            var offline = new FileBackedOpenVpnConfigTemplate(VpnProtocol.OpenVpnTcp,
+                new RemoteOpenVpnConfigTemplate(Downloader(ClosedUrl()), VpnProtocol.OpenVpnTcp));
+            Assert.Equal(good, await offline.Read());
         }
 
         [Fact]
         public async Task WithoutDownloadOrFileCopyTheBundledTemplateBuildsTheConfig()
         {
-            var saved = File.Exists(TcpTemplateCopy) ? await File.ReadAllTextAsync(TcpTemplateCopy) : null;
-            Restore(null);
+            using var saved = new SavedFile(TcpTemplateCopy);
+            if (File.Exists(TcpTemplateCopy))
+            {
+                File.Delete(TcpTemplateCopy);
+            }
+
             new CachingService().Remove(new TemplateCacheKeyByVpnProtocol(VpnProtocol.OpenVpnTcp).Value);
-            try
-            {
-                var openVpnConfig = new OpenVpnConfig(Downloader(ClosedUrl()), new Cache(),
-                    _service.Container.Resolve<ProxyContractsMapper>(), new SandboxAssembliesCacheProvider());
+            var openVpnConfig = new OpenVpnConfig(Downloader(ClosedUrl()), new Cache(),
+                _service.Container.Resolve<ProxyContractsMapper>(), new SandboxAssembliesCacheProvider());
 
-                var path = await openVpnConfig.Build(new VpnConnectionProxy
-                {
-                    ServerIp = "198.51.100.11", ServerDomain = "de11.example.test", VpnProtocol = VpnProtocolProxy.OpenVpnXorTCP
-                });
-
-                var config = await File.ReadAllTextAsync(path);
-                Assert.StartsWith("client\ndev tun\nproto tcp\nremote 198.51.100.11 443\nverify-x509-name CN=de11.example.test\n", config);
-                Assert.False(File.Exists(TcpTemplateCopy));
-            }
-            finally
+            var path = await openVpnConfig.Build(new VpnConnectionProxy
             {
-                Restore(saved);
-            }
+                ServerIp = "198.51.100.11", ServerDomain = "de11.example.test", VpnProtocol = VpnProtocolProxy.OpenVpnXorTCP
+            });
+
+            var config = await File.ReadAllTextAsync(path);
+            Assert.StartsWith("client\ndev tun\nproto tcp\nremote 198.51.100.11 443\nverify-x509-name CN=de11.example.test\n", config);
+            Assert.False(File.Exists(TcpTemplateCopy));
         }
 
         // Other tests' connections may call the same pipe: each test looks at its own server only.
@@ -234,16 +222,6 @@ namespace LorbeRel.Service.Tests
             lock (_app.Errors) return _app.Errors.Where(e => e.Connection?.ServerId == serverId).ToArray();
         }
 
-        private static async Task Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                await Task.Delay(50);
-            }
-
-            Assert.True(condition());
-        }
-
         private static VpnCredentials LynxCredentials(params (string Key, string Value)[] metadata) =>
             new() { Protocol = VpnProtocol.MelranexLynx, Metadata = metadata.ToDictionary(m => m.Key, m => m.Value) };
 
@@ -254,20 +232,5 @@ namespace LorbeRel.Service.Tests
             new(new ResiliencyUrlRotator(baseUrl, null), null, new LoggingHandler { InnerHandler = new HttpClientHandler() });
 
         private static string ClosedUrl() => $"http://127.0.0.1:{LocalServer.FreePort()}/";
-
-        private static void Restore(string saved)
-        {
-            if (saved == null)
-            {
-                if (File.Exists(TcpTemplateCopy))
-                {
-                    File.Delete(TcpTemplateCopy);
-                }
-            }
-            else
-            {
-                File.WriteAllText(TcpTemplateCopy, saved);
-            }
-        }
     }
 }

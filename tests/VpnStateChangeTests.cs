@@ -30,7 +30,6 @@ using Xunit;
 
 namespace LorbeRel.Service.Tests
 {
-    [Collection("SettingsFile")]
     public class VpnStateChangeTests : IDisposable
     {
         private static readonly AssignedIpInformation VpnAddresses = new AssignedIpInformation(IPAddress.Parse("10.5.0.2"), IPAddress.IPv6None);
