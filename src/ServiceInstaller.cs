@@ -29,7 +29,7 @@ namespace LorbeRel.Service
 
         public static void StartService(string serviceName)
         {
-            var service = new ServiceController { ServiceName = serviceName };
+            using var service = new ServiceController { ServiceName = serviceName };
 
             if (service.Status != ServiceControllerStatus.Running)
             {
@@ -40,7 +40,7 @@ namespace LorbeRel.Service
 
         public static void StopService(string serviceName)
         {
-            var service = new ServiceController { ServiceName = serviceName };
+            using var service = new ServiceController { ServiceName = serviceName };
 
             if (service.Status != ServiceControllerStatus.Stopped)
             {

@@ -4,6 +4,7 @@ using Autofac;
 using FeatureConfig.Abstractions;
 using Liberation.PacketDivert;
 using Liberation.PacketDivert.Wrapper;
+using Liberation.Vpn.VPN;
 using LorbeRel.Core.Common;
 using LorbeRel.Core.Contracts.Interfaces.Startup;
 using LorbeRel.Core.Interfaces.ErrorHandling;
@@ -119,6 +120,45 @@ namespace LorbeRel.Service.Tests
                 Assert.False(driver.IsInternetKillSwitchEnabled());
                 Assert.False(restarted.Resolve<ISettingsManager>().GetInternetKillSwitchSettings().FullMode);
             }
+        }
+
+        [Fact]
+        public async Task InternetKillSwitchFirstEnabledOnDisconnectDoesNotAllowIncomingConnections()
+        {
+            var config = Path.GetTempFileName();
+            try
+            {
+                using var container = ServiceContainerBuilder.Build();
+                var grpc = container.Resolve<ISettingsGrpc>();
+                var engine = container.Resolve<IVpnConnectionManager>();
+                await grpc.SetAllowIncomingConnection(true);
+                await grpc.SetInternetKillSwitch(new InternetKillSwitchSettingsProxy { Enabled = true, FullMode = true });
+                await container.Resolve<InternetKillSwitchSettingsManager>().OnAfterInit();
+
+                await engine.Connect(new VpnConnection(config, "u", "p", "OpenVpn"));
+                await grpc.PauseInternetKillSwitch();
+                await engine.Disconnect();
+
+                Assert.Contains("allow incoming: False", container.Resolve<PacketDivertManager>().ActiveRules["InternetKillSwitch"]);
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
+
+        [Fact]
+        public async Task LocalNetworkBlockLeftOnByAnEarlierRunIsLiftedWhenTurnedOff()
+        {
+            using var container = ServiceContainerBuilder.Build();
+            var driver = container.Resolve<PacketDivertManager>();
+            var grpc = container.Resolve<ISettingsGrpc>();
+            // The block that an earlier run of the service left in the driver.
+            driver.LocalNetworkBlockEnable();
+
+            await grpc.SetLocalNetworkBlock(true);
+            await grpc.SetLocalNetworkBlock(false);
+            Assert.False(driver.IsLocalNetworkBlockEnabled());
         }
 
         [Fact]

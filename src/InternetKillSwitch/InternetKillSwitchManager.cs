@@ -72,7 +72,7 @@ namespace LorbeRel.Service.InternetKillSwitch
                 }
                 
                 _log.Info("Using PacketDivert function DisableInternet");
-                _packetDivertManager.EnableInternetKillSwitch(appsToWhitelist, whitelistedInterface, _derpServersRepository.GetAll(), _settings.GetAllowIncomingConnection());
+                _packetDivertManager.EnableInternetKillSwitch(appsToWhitelist, whitelistedInterface, _derpServersRepository.GetAll(), disableAllowIncomingConnection ? false : _settings.GetAllowIncomingConnection());
 
                 _nDivertState = NDivertStates.UsedNewNDivert;
             }

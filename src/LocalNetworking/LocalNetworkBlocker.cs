@@ -36,11 +36,12 @@ namespace LorbeRel.Service.LocalNetworking
         {
             try
             {
-                // If the block is already on, the flag is left as it was, so a block made by an
-                // earlier run is undone by the legacy path.
+                // If the block is already on, it may have been made by an earlier run; the flag is
+                // set so Unblock undoes it on the packet-divert path.
                 if (_packetDivertManager.IsLocalNetworkBlockEnabled())
                 {
                     _log.Info("LocalNetworkBlock already enabled.");
+                    _usedNewLocalNetworkBlock = true;
                     await Task.CompletedTask;
                     return;
                 }

@@ -55,9 +55,11 @@ namespace LorbeRel.Service.Meshnet
         /// </summary>
         private void StopService(string serviceName)
         {
+            var services = Array.Empty<ServiceController>();
             try
             {
-                var remoteAccessService = ServiceController.GetServices().FirstOrDefault(x => x.ServiceName.Equals(serviceName, StringComparison.CurrentCultureIgnoreCase));
+                services = ServiceController.GetServices();
+                var remoteAccessService = services.FirstOrDefault(x => x.ServiceName.Equals(serviceName, StringComparison.CurrentCultureIgnoreCase));
                 if (remoteAccessService?.Status == ServiceControllerStatus.Running || remoteAccessService?.Status == ServiceControllerStatus.StartPending)
                 {
                     remoteAccessService.Stop();
@@ -66,6 +68,13 @@ namespace LorbeRel.Service.Meshnet
             catch (Exception e)
             {
                 _log.Error("Failed to stop service", e);
+            }
+            finally
+            {
+                foreach (var service in services)
+                {
+                    service.Dispose();
+                }
             }
         }
     }

@@ -1,9 +1,11 @@
+using System;
 using System.ServiceProcess;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using Melranex.Communication.Ipc.Annotations;
 using LorbeRel.Core.Interfaces.Meshnet;
 using LorbeRel.Core.Models.Meshnet;
+using LorbeRel.Service.HealthCheck;
 
 namespace LorbeRel.Service.Meshnet;
 
@@ -56,8 +58,15 @@ public class MeshnetGetDebugStatsGrpc : IGrpcService<IMeshnetGetDebugStatsGrpc>,
 
     private static string GetServiceState(string serviceName)
     {
-        // Status throws if the service is not installed; no handler here catches it.
-        var service = new ServiceController { ServiceName = serviceName };
-        return service.Status.ToString();
+        // Status throws if the service is not installed; that is reported as NotFound.
+        using var service = new ServiceController { ServiceName = serviceName };
+        try
+        {
+            return service.Status.ToString();
+        }
+        catch (InvalidOperationException)
+        {
+            return ServiceState.NotFound.ToString();
+        }
     }
 }

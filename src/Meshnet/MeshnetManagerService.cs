@@ -488,6 +488,7 @@ namespace LorbeRel.Service.Meshnet
 
                 await _crashReporting.SendException(ndivertException).ConfigureAwait(false);
 
+                _isNdivertApplied = false;
                 ApplyLegacyFirewallRules(whiteList);
             }
             await Task.CompletedTask;

@@ -84,9 +84,10 @@ public class TemporaryLeakProtectionService : ITemporaryLeakProtectionService, I
     {
         try
         {
-            // If the block is already off, _enabled is not reset.
+            // If the block is already off, _enabled is reset, as there is nothing of ours left to remove.
             if (_packetDivertManager.IsTemporaryLeakBlockEnabled() == false)
             {
+                _enabled = false;
                 return;
             }
 

@@ -100,9 +100,8 @@ public class SplitTunnelingService : ISplitTunnelingService, IAfterInit, IBefore
         }
         catch (Exception e)
         {
-            // On failure the mode is reset to Off so later disconnect handling skips the disable
-            // call.
-            _currentSplitTunnelingStatus = ServiceSplitTunnelingMode.Off;
+            // On failure the tracked mode keeps its last value, as the driver may still divert, so
+            // later disconnect handling still disables it.
             ReportSplitTunnelingFailure("Failed to enable SplitTunneling", e);
         }
     }

@@ -186,11 +186,16 @@ namespace LorbeRel.Service.VpnService
                 return;
             }
 
-            // The flag is not reset if FixLeaks throws, so later errors would still report that a
-            // leak fix is in progress.
+            // The flag is reset even if FixLeaks throws, so later errors do not report a leak fix.
             _leakFixInProgress = true;
-            await _leakGuard.FixLeaks(e.Status, GetVpnConfig(e.Status.Connection), true);
-            _leakFixInProgress = false;
+            try
+            {
+                await _leakGuard.FixLeaks(e.Status, GetVpnConfig(e.Status.Connection), true);
+            }
+            finally
+            {
+                _leakFixInProgress = false;
+            }
 
             _memoryLogger.Info("Calling back VpnStatusChanged");
             await _vpnServiceCallback

@@ -6,7 +6,7 @@ using Melranex.Logging.Abstractions;
 
 namespace System.ServiceProcess
 {
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private static readonly ILog Logger = LogProvider.GetLogger("ServiceManagerStandIn");
 
@@ -41,6 +41,11 @@ namespace System.ServiceProcess
 
                 Thread.Sleep(250);
             }
+        }
+
+        // The stand-in holds no service manager handle, so there is nothing to release.
+        public void Dispose()
+        {
         }
 
         // As the real controller: a service that is not installed makes every query and command throw.
