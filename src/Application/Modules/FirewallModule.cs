@@ -32,7 +32,7 @@ namespace LorbeRel.Service.Application.Modules
                     new FeatureIdentity(guids.WinFirewallLeakProtectionIdentifier, "LorbeRel Windows firewall", "Provides advanced security features"),
                     new FeatureIdentity(guids.MeshnetFirewallIdentifier, "LorbeRel Meshnet Windows firewall", "Provides rules for LorbeRel Meshnet features"),
                     SandboxAssembliesCache.ExecutablePath,
-                    new Action<string>(log => LogProvider.GetCurrentClassLogger().Info(log))))
+                    log => LogProvider.GetCurrentClassLogger().Info(log)))
                 .AsSelf()
                 .SingleInstance();
         }
