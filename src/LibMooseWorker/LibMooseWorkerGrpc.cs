@@ -33,11 +33,11 @@ namespace LorbeRel.Service.LibMooseWorker
         /// </summary>
         public async Task<bool> StartLibMooseWorker(bool sendEvents)
         {
-            var path = await _remoteSettings.GetApplyticsUrl();
+            var applyticsUrl = await _remoteSettings.GetApplyticsUrl();
 
             var result = _service.StartWorker(
                 _analyticsServiceSettingsProvider.AnalyticsServiceDatabasePath,
-                path,
+                applyticsUrl,
                 sendEvents,
                 500u,
                 10000u);
