@@ -25,7 +25,6 @@ using LorbeRel.ServiceProxy.Exceptions;
 using LorbeRel.ServiceProxy.Meshnet;
 using LorbeRel.ServiceProxy.Vpn;
 using Liberation.Vpn.VPN;
-using IVpnManager = Liberation.Vpn.VPN.IVpnConnectionManager;
 
 using LorbeRel.Shared;
 using Melranex.Logging.Abstractions;
@@ -49,7 +48,7 @@ namespace LorbeRel.Service.VpnService
         private readonly ProxyContractsMapper _mapper;
         private readonly IVpnConfigProvider _vpnConfigProvider;
         private readonly ISettingsManager _settings;
-        private readonly IVpnManager _vpnConnectionManager;
+        private readonly IVpnConnectionManager _vpnConnectionManager;
         private readonly IMeshnetManagerTunnelGrpc _meshnetManagerTunnel;
         private readonly InternetKillSwitchSettingsManager _internetKillSwitchManager;
         private readonly ITemporaryLeakProtectionService _temporaryLeakProtectionService;
