@@ -99,10 +99,7 @@ namespace LorbeRel.Service.Settings
         /// </summary>
         void SetUpdateChannel(string updateChannel);
         string GetUpdateChannel();
-        /// <summary>
-        /// The parameter name does not match; the value stored is the device id.
-        /// </summary>
-        void SetDeviceId(string updateChannel);
+        void SetDeviceId(string deviceId);
         string GetDeviceId();
         void SetAllowIncomingConnection(bool allowIncomingConnection);
         bool GetAllowIncomingConnection();
