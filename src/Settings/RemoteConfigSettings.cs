@@ -90,8 +90,8 @@ public class RemoteConfigSettings : IRemoteConfigSettings
         var defaultCount = 1;
         try
         {
-            var timeSpanStr = await _configManager.GetValue("bugsnagCrashReportingThresholdCount", string.Empty);
-            if (int.TryParse(timeSpanStr, out var count))
+            var countStr = await _configManager.GetValue("bugsnagCrashReportingThresholdCount", string.Empty);
+            if (int.TryParse(countStr, out var count))
             {
                 return count;
             }
