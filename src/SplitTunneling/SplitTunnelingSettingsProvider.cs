@@ -33,12 +33,11 @@ public class SplitTunnelingSettingsProvider : ISplitTunnelingSettingsProvider
     public SplitTunnelingSettings CreateSplitTunnelingLiberationSettings(NetworkAdapterInformation lastMainAdapterInfo,
         Settings.Models.SplitTunnelingSettings serviceSettings, AssignedIpInformation assignedIpInformation)
     {
-        var vpnAdapterInfoLatest =
+        var vpnAdapterConfig =
             new IpAddressConfiguration(assignedIpInformation.Ipv4IpAddress, assignedIpInformation.Ipv6IpAddress);
         var mode = serviceSettings.ServiceSplitTunnelingMode;
         var includedApps = GetIncludedApps(serviceSettings);
         var mainAdapterConfig = new IpAddressConfiguration(lastMainAdapterInfo.Ipv4Address, lastMainAdapterInfo.Ipv6Address);
-        var vpnAdapterConfig = vpnAdapterInfoLatest;
         var whitelistedApps = GetWhitelistedApps();
         // Networking timeout handed to the driver; 32000 fits in a short, whose maximum is 32767.
         const short networkingTimeout = 32000;
