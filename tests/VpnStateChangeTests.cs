@@ -33,7 +33,7 @@ namespace LorbeRel.Service.Tests
     public class VpnStateChangeTests : IDisposable
     {
         private static readonly AssignedIpInformation VpnAddresses = new AssignedIpInformation(IPAddress.Parse("10.5.0.2"), IPAddress.IPv6None);
-        private readonly string _folder = Directory.CreateTempSubdirectory("lorberel-i5-").FullName;
+        private readonly string _folder = Directory.CreateTempSubdirectory("lorberel-vpnstate-").FullName;
         private readonly Melranex.Communication.Ipc.AutoFac.MelranexContainer _melranex = ServiceContainerBuilder.Build();
         private IContainer Container => _melranex.Container;
 
