@@ -28,7 +28,7 @@ namespace LorbeRel.Nat
         {
             set
             {
-                Log(_options, MelranexLogLevel.Info, $"NatConfiguration.Clients = [{string.Join(", ", (IEnumerable<IPAddress>)value ?? Array.Empty<IPAddress>())}]");
+                Log(_options, MelranexLogLevel.Info, $"NatConfiguration.Clients = [{string.Join(", ", value ?? Array.Empty<IPAddress>())}]");
                 var next = new HashSet<IPAddress>(value ?? Array.Empty<IPAddress>());
                 IPAddress[] added;
                 IPAddress[] removed;

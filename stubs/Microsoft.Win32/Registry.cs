@@ -70,7 +70,7 @@ namespace Microsoft.Win32
 
         // Whole numbers come back as int (REG_DWORD), as callers cast them.
         private static object ToValue(JToken token) =>
-            token.Type == JTokenType.Integer ? (object)token.Value<int>() : token.ToObject<object>();
+            token.Type == JTokenType.Integer ? token.Value<int>() : token.ToObject<object>();
 
         private static Dictionary<string, Dictionary<string, JToken>> Load()
         {
