@@ -323,7 +323,7 @@ namespace LorbeRel.Service.Tests
         {
             public int Calls { get; private set; }
 
-            public static FailingPacketDivert Create() => (FailingPacketDivert)(object)Create<IPacketDivertManager, FailingPacketDivert>();
+            public static FailingPacketDivert Create() => (FailingPacketDivert)Create<IPacketDivertManager, FailingPacketDivert>();
 
             protected override object Invoke(MethodInfo targetMethod, object[] args)
             {
